@@ -1,0 +1,182 @@
+// Part of the plain stand-in of the Unity engine: Time, Debug, Application, Screen, PlayerPrefs (a real store saved to a file), Resources.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+
+namespace UnityEngine
+{
+	public static partial class Time
+	{
+		public static float time { get; private set; }
+		public static float unscaledTime { get; private set; }
+		public static float deltaTime { get; private set; }
+		public static float unscaledDeltaTime { get; private set; }
+		public static float timeScale { get; set; } = 1f;
+		public static int frameCount { get; private set; }
+		public static float realtimeSinceStartup => unscaledTime;
+		public static float timeSinceLevelLoad => time;
+		public static float fixedDeltaTime { get; set; } = 0.02f;
+		internal static void Advance(float step)
+		{
+			frameCount++;
+			unscaledDeltaTime = step; unscaledTime += step;
+			deltaTime = step * timeScale; time += deltaTime;
+		}
+		internal static void Reset() { time = unscaledTime = deltaTime = unscaledDeltaTime = 0f; timeScale = 1f; frameCount = 0; }
+	}
+
+	public static partial class Debug
+	{
+		public static void Log(object message) { EngineLoop.Write(message == null ? "Null" : message.ToString()); }
+		public static void Log(object message, Object context) { Log(message); }
+		public static void LogWarning(object message) { EngineLoop.Write("Warning: " + message); }
+		public static void LogWarning(object message, Object context) { LogWarning(message); }
+		public static void LogError(object message) { EngineLoop.Write("Error: " + message); }
+		public static void LogError(object message, Object context) { LogError(message); }
+		public static void LogException(Exception exception) { EngineLoop.LogException(exception); }
+		public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
+		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
+		public static void Break() { }
+		public static bool isDebugBuild => false;
+	}
+
+	public enum RuntimePlatform { WindowsPlayer, OSXPlayer, LinuxPlayer, WindowsEditor, OSXEditor, LinuxEditor, IPhonePlayer, Android }
+	public enum SystemLanguage { English, Spanish, French, German, Italian, Portuguese, Russian, Japanese, Chinese, Korean, Unknown }
+	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+
+	public static partial class Application
+	{
+		public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
+		public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
+		public static NetworkReachability internetReachability => NetworkReachability.NotReachable;
+		public static bool isEditor => false;
+		public static bool isPlaying => true;
+		public static bool isMobilePlatform => false;
+		public static int targetFrameRate { get; set; } = -1;
+		public static bool runInBackground { get; set; }
+		public static string persistentDataPath => Path.GetDirectoryName(PlayerPrefs.FilePath);
+		public static string dataPath => AppContext.BaseDirectory;
+		public static string streamingAssetsPath => Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
+		public static string version => "1.0";
+		public static bool quitRequested { get; private set; }
+		public static void LoadLevel(string name) { UnityEngine.SceneManagement.SceneManager.LoadScene(name); }
+		public static void Quit() { quitRequested = true; Debug.Log("Application.Quit"); }
+		public static void OpenURL(string url) { Debug.Log("Application.OpenURL " + url); }
+	}
+
+	public static partial class Screen
+	{
+		public static int width { get; set; } = 1280;
+		public static int height { get; set; } = 720;
+		public static bool fullScreen { get; set; }
+		public static bool showCursor { get; set; } = true;
+		public static int sleepTimeout { get; set; }
+		public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
+	}
+
+	public static class SleepTimeout { public const int NeverSleep = -1; public const int SystemSetting = -2; }
+
+	/// <summary>A real key-value store, saved to the file at FilePath by Save() and read back at start.</summary>
+	public static partial class PlayerPrefs
+	{
+		static string path = Path.Combine(Path.GetTempPath(), "unity-standin-playerprefs.txt");
+		static Dictionary<string, string> values;
+		public static string FilePath { get => path; set { path = value; Reload(); } }
+		static Dictionary<string, string> Store { get { if (values == null) Reload(); return values; } }
+
+		internal static void Reload()
+		{
+			values = new Dictionary<string, string>();
+			if (!File.Exists(path)) return;
+			foreach (string line in File.ReadAllLines(path))
+			{
+				int tab = line.IndexOf('\t');
+				if (tab > 0) values[Uri.UnescapeDataString(line.Substring(0, tab))] = Uri.UnescapeDataString(line.Substring(tab + 1));
+			}
+		}
+		public static void Save()
+		{
+			Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(path)));
+			File.WriteAllLines(path, Store.Select(p => Uri.EscapeDataString(p.Key) + "\t" + Uri.EscapeDataString(p.Value)));
+		}
+		public static bool HasKey(string key) { return Store.ContainsKey(key); }
+		public static void DeleteKey(string key) { Store.Remove(key); }
+		public static void DeleteAll() { Store.Clear(); }
+		public static void SetString(string key, string value) { Store[key] = value; }
+		public static string GetString(string key) { return GetString(key, ""); }
+		public static string GetString(string key, string defaultValue) { return Store.TryGetValue(key, out string v) ? v : defaultValue; }
+		public static void SetInt(string key, int value) { Store[key] = value.ToString(System.Globalization.CultureInfo.InvariantCulture); }
+		public static int GetInt(string key) { return GetInt(key, 0); }
+		public static int GetInt(string key, int defaultValue) { return Store.TryGetValue(key, out string v) && int.TryParse(v, System.Globalization.NumberStyles.Integer, System.Globalization.CultureInfo.InvariantCulture, out int i) ? i : defaultValue; }
+		public static void SetFloat(string key, float value) { Store[key] = value.ToString("R", System.Globalization.CultureInfo.InvariantCulture); }
+		public static float GetFloat(string key) { return GetFloat(key, 0f); }
+		public static float GetFloat(string key, float defaultValue) { return Store.TryGetValue(key, out string v) && float.TryParse(v, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float f) ? f : defaultValue; }
+	}
+
+	public partial class TextAsset : Object
+	{
+		public string text { get; private set; }
+		public byte[] bytes => System.Text.Encoding.UTF8.GetBytes(text);
+		public TextAsset() : this("") { }
+		public TextAsset(string text) { this.text = text; }
+	}
+
+	public class AsyncOperation : YieldInstruction
+	{
+		public bool isDone { get; internal set; } = true;
+		public float progress => isDone ? 1f : 0f;
+		public bool allowSceneActivation { get; set; } = true;
+		public int priority { get; set; }
+	}
+	public class ResourceRequest : AsyncOperation { public Object asset { get; internal set; } }
+
+	/// <summary>Resources.Load: TextAssets from ResourcesRoot, blank placeholders for art, null for prefabs that are not here.</summary>
+	public static partial class Resources
+	{
+		static readonly Dictionary<string, Func<GameObject>> prefabs = new Dictionary<string, Func<GameObject>>();
+		static readonly Dictionary<string, Object> loaded = new Dictionary<string, Object>();
+		/// <summary>Stand-in only: the Player hands in the prefabs that Unity would load from the project.</summary>
+		public static void RegisterPrefab(string path, Func<GameObject> build) { prefabs[path] = build; loaded.Remove(path + "|" + typeof(GameObject)); }
+		internal static void Reset() { loaded.Clear(); }
+
+		public static Object Load(string path) { return Load(path, typeof(Object)); }
+		public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
+		public static Object Load(string path, Type type)
+		{
+			string key = path + "|" + type;
+			if (loaded.TryGetValue(key, out Object o) && o) return o;
+			o = Find(path, type);
+			if (o != null) { o.name = Path.GetFileName(path); loaded[key] = o; }
+			return o;
+		}
+		public static ResourceRequest LoadAsync(string path) { return new ResourceRequest { asset = Load(path) }; }
+		public static ResourceRequest LoadAsync<T>(string path) where T : Object { return new ResourceRequest { asset = Load(path, typeof(T)) }; }
+		public static T[] LoadAll<T>(string path) where T : Object { T one = Load<T>(path); return one == null ? new T[0] : new[] { one }; }
+		public static void UnloadAsset(Object asset) { }
+		public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation(); }
+
+		static Object Find(string path, Type type)
+		{
+			if (type == typeof(Object) || type == typeof(TextAsset))
+			{
+				foreach (string ext in new[] { ".json", ".txt", "" })
+				{
+					string file = Path.Combine(EngineLoop.ResourcesRoot, path + ext);
+					if (File.Exists(file)) return new TextAsset(File.ReadAllText(file));
+				}
+				if (type == typeof(TextAsset)) return null;
+			}
+			if (prefabs.TryGetValue(path, out Func<GameObject> build) && (type == typeof(Object) || type == typeof(GameObject))) return EngineLoop.BuildAsset(build);
+			// art and sound that is not here: a blank placeholder of the asked type (by folder when untyped), named after its path
+			Type t = type;
+			if (type == typeof(Object))
+			{
+				string top = path.Split('/')[0].ToLowerInvariant();
+				t = top == "sounds" ? typeof(AudioClip) : top == "images" ? typeof(Sprite) : null;
+			}
+			if (t == null || t.IsAbstract || t == typeof(GameObject)) return null;
+			return (Object)Activator.CreateInstance(t, true);
+		}
+	}
+}
