@@ -184,6 +184,9 @@ namespace UnityEngine
 		public bool IsAlive(bool withChildren) { return playing; }
 	}
 
+	// the legacy particle animator: five colour keys over a particle's life
+	public partial class ParticleAnimator : Component { public Color[] colorAnimation { get; set; } = new Color[5]; }
+
 	/// <summary>2D colliders: hit tests against their world bounds.</summary>
 	public partial class Collider2D : Behaviour
 	{

@@ -18,6 +18,7 @@ namespace UnityEngine
 		static readonly List<GameObject> live = new List<GameObject>();
 		static readonly List<KeyValuePair<Object, float>> pendingDestroy = new List<KeyValuePair<Object, float>>();
 		internal static readonly List<Action> endOfFrame = new List<Action>();
+		internal static readonly List<Func<bool>> ticks = new List<Func<bool>>();
 
 		internal class Invocation { public string method; public float at; public float repeat; }
 
@@ -37,7 +38,7 @@ namespace UnityEngine
 		public static void Reset()
 		{
 			foreach (GameObject g in live.ToList()) if (!g.destroyed && g.transform.parent == null) DestroyNow(g);
-			live.Clear(); pendingDestroy.Clear(); endOfFrame.Clear(); Log.Clear();
+			live.Clear(); pendingDestroy.Clear(); endOfFrame.Clear(); ticks.Clear(); Log.Clear();
 			Time.Reset(); Input.Reset(); Resources.Reset(); PlayerPrefs.Reload();
 			Camera.main = null;
 		}
@@ -55,6 +56,7 @@ namespace UnityEngine
 			foreach (MonoBehaviour b in Behaviours()) if (b.gameObject.activeInHierarchy) RunInvocations(b);
 			foreach (MonoBehaviour b in Behaviours()) if (Runs(b) && b.started) CallMessage(b, "LateUpdate");
 			foreach (MonoBehaviour b in Behaviours()) StepCoroutines(b, true);
+			foreach (Func<bool> tick in ticks.ToList()) if (!tick()) ticks.Remove(tick);
 			foreach (Action a in endOfFrame.ToList()) a();
 			endOfFrame.Clear();
 			FlushDestroys();

@@ -84,20 +84,21 @@ namespace UnityEngine.Video
 		public double time => startFrame < 0 ? 0 : (Time.frameCount - startFrame) * EngineLoop.FixedStep;
 		public ulong frame => startFrame < 0 ? 0 : (ulong)(Time.frameCount - startFrame);
 		public ulong frameCount => clip == null ? 1 : (ulong)Math.Max(1, clip.length / EngineLoop.FixedStep);
-		public bool isPlaying
+		public bool isPlaying => startFrame >= 0 && !ended;
+		// each frame: at the clip's end the loop point is reached; a looping video starts over
+		bool Tick()
 		{
-			get
-			{
-				if (startFrame < 0) return false;
-				if (Time.frameCount - startFrame < (long)frameCount) return true;
-				if (!ended) { ended = true; loopPointReached?.Invoke(this); if (isLooping) { startFrame = Time.frameCount; ended = false; return true; } }
-				return isLooping;
-			}
+			if (destroyed || startFrame < 0) return false;
+			if (Time.frameCount - startFrame < (long)frameCount) return true;
+			loopPointReached?.Invoke(this);
+			if (isLooping && startFrame >= 0) { startFrame = Time.frameCount; return true; }
+			ended = true;
+			return false;
 		}
 		public VideoAudioOutputMode audioOutputMode { get; set; }
 		public void SetTargetAudioSource(ushort track, AudioSource source) { }
 		public void Prepare() { isPrepared = true; prepareCompleted?.Invoke(this); }
-		public void Play() { if (!isPrepared) Prepare(); startFrame = Time.frameCount; ended = false; }
+		public void Play() { if (!isPrepared) Prepare(); if (startFrame < 0 || ended) EngineLoop.ticks.Add(Tick); startFrame = Time.frameCount; ended = false; }
 		public void Pause() { }
 		public void Stop() { startFrame = -1; }
 	}

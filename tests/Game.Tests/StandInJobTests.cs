@@ -1,0 +1,53 @@
+using System.Collections;
+using Steamworks;
+using SimpleJSON;
+using UnityEngine;
+using Xunit;
+
+public class SteamAchievementTests : EngineTest
+{
+	public override void Dispose() { SteamAPI.Reset(); base.Dispose(); }
+
+	SteamAchievementsManager StartManagers()
+	{
+		new GameObject("SteamManager", typeof(SteamManager));
+		var achievements = Make<SteamAchievementsManager>();
+		EngineLoop.RunFrame();
+		achievements.Create();
+		EngineLoop.RunFrames(2);
+		return achievements;
+	}
+
+	[Fact]
+	public void UnlocksAnAchievementThroughSteamOnceInitialized()
+	{
+		SteamManager.Initialized = true;
+		StartManagers().UnlockAchievement("ACH_WIN");
+		EngineLoop.RunFrames(2);
+		Assert.Contains("Achievement 'ACH_WIN' unlocked!", EngineLoop.Log);
+	}
+
+	[Fact]
+	public void DoesNothingWithoutSteam()
+	{
+		StartManagers().UnlockAchievement("ACH_WIN");
+		SteamManager.Initialized = true;
+		EngineLoop.RunFrames(2);
+		Assert.DoesNotContain("Achievement 'ACH_WIN' unlocked!", EngineLoop.Log);
+	}
+}
+
+public class JsonReaderTests
+{
+	[Fact]
+	public void ReadsNestedValuesAndDefaultsFromADecodedDocument()
+	{
+		Hashtable doc = "{\"a\": {\"n\": 3, \"f\": 1.5, \"b\": true}, \"s\": \"x\"}".hashtableFromJson();
+		Assert.Equal(3, doc.GetInt("a", "n"));
+		Assert.Equal(1.5f, doc.GetFloat("a", "f"));
+		Assert.True(doc.GetBool("a", "b"));
+		Assert.Equal("x", doc.GetKey<string>("s"));
+		Assert.Equal(7, doc.GetInt("missing", 7));
+		Assert.Equal(3, doc.toJson().hashtableFromJson().GetInt("a", "n"));
+	}
+}
