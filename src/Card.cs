@@ -285,7 +285,7 @@ public class Card : MenuButton
     /// These overloads all forward to the five-argument version, with aura and sound defaulting to
     /// true and no callback.
     /// </summary>
-    public IEnumerator Flip(bool animate)
+    public IEnumerator Flip(bool animate = true)
     {
         yield return StartCoroutine(Flip(animate, true, null, string.Empty, true));
     }

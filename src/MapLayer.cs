@@ -547,7 +547,7 @@ public class MapLayer : MonoBehaviour
         }
 
         // si hay pet mostramos el shop de la ciudad actual
-        if( PlayerData.GetThis().pet != PlayerData.Pet.None )
+        if( PlayerData.GetThis().pet != Pet.Type.None )
         {
             if( currentCity.status == City.Status.Cleared || 
                 status == MapScene.Status.ClearingCity )
@@ -1223,7 +1223,7 @@ public class MapLayer : MonoBehaviour
 
         pickedMitem = mitem;
 
-        if (mitem.type == Mitem.Type.Coin)
+        if (mitem.type == Mitem.Type.Moneybag)
         {
             AudioManager.PlaySound(SFX_coin_get);
             mapScene.mapMenu.goldCounter.Show();
@@ -1471,7 +1471,7 @@ public class MapLayer : MonoBehaviour
     void OpenShop(bool press = false, City shopCity = null)
     {
         if( status == MapScene.Status.Exploring && 
-            PlayerData.GetThis().pet != PlayerData.Pet.None)
+            PlayerData.GetThis().pet != Pet.Type.None)
         {
             return;
         }
@@ -1483,7 +1483,7 @@ public class MapLayer : MonoBehaviour
         {
             return;
         }
-        if( PlayerData.GetThis().pet == PlayerData.Pet.None)
+        if( PlayerData.GetThis().pet == Pet.Type.None)
         {
             // en esta parte el shopcity
             if(  status == MapScene.Status.Exploring ){
@@ -1563,7 +1563,7 @@ public class MapLayer : MonoBehaviour
                 mitem.transform.position = Utils.GetThis().Vector2DFromString(MJsonTools.GetKey<string>(item, "Position"));
                 mitem.transform.SetZ(zMapItems);
 
-                if (mitem.type == Mitem.Type.Coin)
+                if (mitem.type == Mitem.Type.Moneybag)
                 {
                     coinCounter++;
                     // A coin's value is read again as an integer, with 0 if missing, so the
@@ -1601,7 +1601,7 @@ public class MapLayer : MonoBehaviour
         int remaining = 0;
         foreach (Mitem item in mitemArray)
         {
-            if (item.type == Mitem.Type.Coin && item.city == city)
+            if (item.type == Mitem.Type.Moneybag && item.city == city)
             {
                 remaining++;
             }

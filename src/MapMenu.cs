@@ -180,13 +180,13 @@ public class MapMenu : MonoBehaviour
         return battleButton.transform.position;
     }
 
-    public void ShowWitchArrow(bool show, bool fade)
+    public void ShowWitchArrow(bool show, bool fade = true)
     {
         if (mapWitchArrow != null)
             StartCoroutine(Utils.GetThis().Show(mapWitchArrow.transform, show, fade));
     }
 
-    public void ShowAllCityArrows(bool show, bool fade)
+    public void ShowAllCityArrows(bool show, bool fade = true)
     {
         foreach (MenuButton arrow in citiesArrows)
         {
@@ -201,7 +201,7 @@ public class MapMenu : MonoBehaviour
             StartCoroutine(Utils.GetThis().Show(citiesArrows[arrowIndex].transform, show, fade, 0.753f));
     }
 
-    public IEnumerator ShowBattleButton(bool show, bool fade)
+    public IEnumerator ShowBattleButton(bool show, bool fade = true)
     {
         // Skips the work when the button is already in the wanted state, so repeat calls do not
         // restart the fade.

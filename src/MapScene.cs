@@ -147,7 +147,7 @@ public class MapScene : MonoBehaviour
         ShowCityName(false, true);
     }
 	
-    public void ShowCityName(bool show, bool fade)
+    public void ShowCityName(bool show, bool fade = true)
     {
         StartCoroutine(Utils.GetThis().Show(mapMenu.cityNameSprite, show, fade));
     }
@@ -638,7 +638,7 @@ public class MapScene : MonoBehaviour
             AudioManager.PlaySound(SFX_menu_dialogue_ok);
             StartCoroutine(mapMenu.ShowBattleButton(true));
             PopupItemRequisiteMet.Init(transform, item);
-            mapMenu.UpdateBattleButtonForPopupRequisiteMet();
+            mapMenu.UpdateBattleButtonForPopupRequisiteMet(true);
         }
     }
 

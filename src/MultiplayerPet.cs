@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections;
+using SimpleJSON;
 
 /// <summary>
 /// Pet item whose float and flip settings come from the avatar animation data.

@@ -741,7 +741,7 @@ public class PairsLayer : ManuelLayer
 			// Only cards whose back is still shown and that are not faceUp get flipped, so matched
 			// or already revealed cards are left alone.
 			if (card.backSpriteFrame.gameObject.activeSelf && !card.faceUp) {
-				StartCoroutine(card.Flip(true, false));
+				StartCoroutine(card.Flip(true, true, false));
 			}
 		}
 		

@@ -7,7 +7,7 @@ public class Pet : UnityEngine.MonoBehaviour
 	/// <summary>
 	/// None is 99, outside the range of real pets.
 	/// </summary>
-	public enum Type {Turtle, Unisheep, Lovehamster, None = 99};	
+	public enum Type {Turtle, Unisheep, Lovehamster, Pumpkin, None = 99};	
 	public static int kPetAmount = 3;
 	
 	bool show;

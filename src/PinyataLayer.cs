@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using SimpleJSON;
+using Status = PairsLayer.Status;
 
 public class PinyataLayer : ManuelLayer 
 {

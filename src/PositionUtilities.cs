@@ -1,9 +1,9 @@
 using UnityEngine;
 
-public class PositionUtilities : MonoBehaviour {
+public static class PositionUtilities {
 
 	/* Set a new z position to the element*/
-	public static void SetZ (Transform element, float z, bool local = true) {
+	public static void SetZ (this Transform element, float z, bool local = true) {
 		Vector3 _temp = Vector3.zero;
 		if (local) { 
 			_temp = element.localPosition;
@@ -15,7 +15,7 @@ public class PositionUtilities : MonoBehaviour {
 	}
 
 	/* Set a new x position to the element*/
-	public static void SetX (Transform element, float x, bool local = true) {
+	public static void SetX (this Transform element, float x, bool local = true) {
 		Vector3 _temp = Vector3.zero;
 		if (local) { 
 			_temp = element.localPosition;

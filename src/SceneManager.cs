@@ -220,11 +220,11 @@ public class SceneManager : MonoBehaviour
 			StartCoroutine(RunBossScene());
 		}
 		else 
-		if (PlayerData.GetThis().currentCityType == City.Type.Classic || PlayerData.GetThis().currentCityType == City.Type.Time || PlayerData.GetThis().currentCityType == City.Type.Puzzle || PlayerData.GetThis().currentCityType == City.Type.Bomb)
+		if (PlayerData.GetThis().currentCityType == City.Type.Normal || PlayerData.GetThis().currentCityType == City.Type.Time || PlayerData.GetThis().currentCityType == City.Type.Puzzle || PlayerData.GetThis().currentCityType == City.Type.Bomb)
 		{
             if (PlayerData.GetThis().currentCityType == City.Type.Time && !PlayerData.GetThis().timeModeTutorialPlayed)
                 layer = GetLayer("tutorial_timed_layer");
-			else if (PlayerData.GetThis().currentCityType == City.Type.Classic && !PlayerData.GetThis().candyTutorialPlayed && PlayerData.GetThis().currentCityStage=="map01_stage04")
+			else if (PlayerData.GetThis().currentCityType == City.Type.Normal && !PlayerData.GetThis().candyTutorialPlayed && PlayerData.GetThis().currentCityStage=="map01_stage04")
 				layer = GetLayer("tutorial_candy_layer");
             else if (PlayerData.GetThis().currentCityType == City.Type.Puzzle && !PlayerData.GetThis().puzzleModeTutorialPlayed)
                 layer = GetLayer("tutorial_puzzle_layer");

@@ -592,7 +592,7 @@ public class ShopLayer : MonoBehaviour {
 		if (itemArray.Count > 0) {
 			ShopItem item = itemArray[tabs.IndexOf(selectedTab)];
 
-			if (item.type == ShopItem.Type.ReferenceOnly) {
+			if (item.type == ShopItem.Type.Unique) {
 				itemQuantityText.gameObject.SetActive(false);
 				itemQuantityXText.gameObject.SetActive(false);
 			} else if (item.type == ShopItem.Type.Unlimited) {

@@ -1,15 +1,12 @@
 using UnityEngine;
 
-public class TextUtilities
+public static class TextUtilities
 {
-    public TextUtilities()
-    {
-    }
 
     //
     // Sets the text on a TextMesh, applying the configured font and its material,
     // optionally localizing and wrapping it
-    public static void SetText(Transform element, string text, bool localized = false, float size = 0)
+    public static void SetText(this Transform element, string text, bool localized = false, float size = 0)
     {
         // The TextMesh is assumed present; with no component the next line throws.
         TextMesh textMesh = element.GetComponent<TextMesh>();
@@ -31,7 +28,7 @@ public class TextUtilities
 
     //
     // Sets the text color
-    public static void SetColor(Transform element, Color color)
+    public static void SetColor(this Transform element, Color color)
     {
         element.GetComponent<TextMesh>().color = color;
     }

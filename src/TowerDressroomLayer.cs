@@ -438,13 +438,13 @@ public class TowerDressroomLayer : TowerBaseLayer {
 			// listed here is not added to the menu.
 			switch (petArray[i].type)
 			{
-			case Pet.Type.Frog:
+			case Pet.Type.Turtle:
 				towerLayer.menu.Add(petArray[i].transform, 2, 0);
 				break;
-			case Pet.Type.Bat:
+			case Pet.Type.Unisheep:
 				towerLayer.menu.Add(petArray[i].transform, 2, 1);
 				break;
-			case Pet.Type.Wolf:	
+			case Pet.Type.Lovehamster:	
 				towerLayer.menu.Add(petArray[i].transform, 2, 2);
 				break;
 			}
@@ -455,13 +455,13 @@ public class TowerDressroomLayer : TowerBaseLayer {
 			// Menu row 3 holds the dresses; Default and any other type not listed are left out.
 			switch (dressArray[i].type)
 			{
-			case Dress.Type.Monster:
+			case Dress.Type.Red:
 				towerLayer.menu.Add(dressArray[i].transform, 3 , 0);
 				break;
-			case Dress.Type.Nurse:
+			case Dress.Type.Yellow:
 				towerLayer.menu.Add(dressArray[i].transform, 3 , 1);
 				break;
-			case Dress.Type.Frankenstein:
+			case Dress.Type.Green:
 				towerLayer.menu.Add(dressArray[i].transform, 3 , 2);
 				break;
 			}

@@ -98,17 +98,17 @@ public class TowerWarlockroomTutorial : TowerWarlockroomLayer
 		}, InputButtonListener.ButtonType.Shoot);
 		((Component)nostradamus).transform.localPosition = base.warlockPositions[2];
 		cachedText = new Hashtable();
-		rightBalloon = Balloon.CreateBalloon(Balloon.Type.Up, isTextMeshPro: false, string.Empty);
+		rightBalloon = Balloon.CreateBalloon(Balloon.Type.Up, selected: false, string.Empty);
 		((Component)rightBalloon).transform.parent = base.transform;
 		rightBalloon.DeactivateCollider();
 		((Component)rightBalloon).transform.localPosition = new Vector3(43f, 293f, 0f);
-		PositionUtilities.SetZ(((Component)rightBalloon).transform, zTowerDialogs, inScene: true);
+		PositionUtilities.SetZ(((Component)rightBalloon).transform, zTowerDialogs, local: true);
 		rightBalloon.Hide(instant: true);
-		base.leftBalloon = Balloon.CreateBalloon(Balloon.Type.Middle, isTextMeshPro: false, string.Empty);
+		base.leftBalloon = Balloon.CreateBalloon(Balloon.Type.Middle, selected: false, string.Empty);
 		((Component)base.leftBalloon).transform.parent = base.transform;
 		base.leftBalloon.DeactivateCollider();
 		base.leftBalloon.SetPosition(Balloon.Type.Up);
-		PositionUtilities.SetZ(((Component)base.leftBalloon).transform, zTowerDialogs, inScene: true);
+		PositionUtilities.SetZ(((Component)base.leftBalloon).transform, zTowerDialogs, local: true);
 		base.leftBalloon.Hide(instant: true);
 		// Pre-wraps the three dialog strings once (keys Tower_Changewarlock01 to 03) using the
 		// right balloon's text mesh, including the one later shown in the left balloon.
@@ -279,7 +279,7 @@ public class TowerWarlockroomTutorial : TowerWarlockroomLayer
 		bool rightBalloonText = dialog == rightBalloon;
 		if ((Object)dialog != (Object)null)
 		{
-			dialog.Show(rightBalloonText, isFadeIn: false);
+			dialog.Show(rightBalloonText, instant: false);
 			yield return new WaitForSeconds(towerInterDialogDelay);
 		}
 	}

@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections;
-using Config;
+using static Config;
 
 /// <summary>
 /// Drop that spills from a point, floats, and either fades away or flies to the gold counter or the

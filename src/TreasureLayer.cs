@@ -329,12 +329,12 @@ public class TreasureLayer : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// Classic dress picks up everything at once. The loop runs backwards because PickTreasure
+	/// Red dress picks up everything at once. The loop runs backwards because PickTreasure
 	/// removes from the list.
 	/// </summary>
 	public void CheckAutoCollectCoins()
 	{
-		if (GameLayer.GetThis().equippedDress == Dress.Type.Classic)
+		if (GameLayer.GetThis().equippedDress == Dress.Type.Red)
 		{
 			for (int i = treasureArray.Count - 1; i >= 0; i--)
 			{

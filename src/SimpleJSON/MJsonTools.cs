@@ -94,7 +94,7 @@ namespace SimpleJSON
 				return def;
 			return Convert.ToBoolean(obj[key]);
 		}
-		public static T GetKey<T>(ArrayList obj, int key) where T:class {
+		public static T GetKey<T>(this ArrayList obj, int key) where T:class {
 			if (obj==null||obj.Count<=key)
 				return null;
 			return obj[key] as T;
