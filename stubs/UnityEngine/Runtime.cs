@@ -175,7 +175,11 @@ namespace UnityEngine
 				string top = path.Split('/')[0].ToLowerInvariant();
 				t = top == "sounds" ? typeof(AudioClip) : top == "images" ? typeof(Sprite) : null;
 			}
-			if (t == null || t.IsAbstract || t == typeof(GameObject)) return null;
+			if (t == null || t.IsAbstract || t == typeof(GameObject))
+			{
+				Debug.LogWarning("Resources.Load(\"" + path + "\"): not in the repository (a prefab or engine scene)");
+				return null;
+			}
 			return (Object)Activator.CreateInstance(t, true);
 		}
 	}
