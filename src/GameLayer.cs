@@ -673,7 +673,7 @@ public class GameLayer : MonoBehaviour
 		SceneManager.GetThis().ChangeLayer(stageName == "tutorialBasic_stage" ? "RunIntroScene" : "RunGameCompleteScene");
 	}
 
-	void KeepBattleGold()
+	protected void KeepBattleGold()
 	{
 		int goldEarned = currentTurnGamePlayerData_.gold - PlayerData.GetThis().gold;
 		if (goldEarned > 0)
