@@ -8,6 +8,8 @@ namespace UnityEngine
 	public partial class Component : Object
 	{
 		public GameObject gameObject { get; internal set; }
+		// a component's name is its game object's name, as in Unity
+		public override string name { get => gameObject != null ? gameObject.name : base.name; set { if (gameObject != null) gameObject.name = value; else base.name = value; } }
 		public Transform transform => gameObject.transform;
 		public string tag { get => gameObject.tag; set => gameObject.tag = value; }
 

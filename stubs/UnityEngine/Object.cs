@@ -11,7 +11,8 @@ namespace UnityEngine
 		internal static int NextId() { return nextId++; }
 		internal int id = nextId++;
 		internal bool destroyed;
-		public string name { get; set; } = "";
+		string objectName = "";
+		public virtual string name { get => objectName; set => objectName = value; }
 		public HideFlags hideFlags { get; set; }
 
 		public int GetInstanceID() { return id; }

@@ -13,6 +13,6 @@ public class AnimationTests : EngineTest
 		Assert.InRange(t.localPosition.x, 3f, 7f);
 		EngineLoop.RunFrames(30);
 		Assert.Equal(new Vector3(10f, 0f, 0f), t.localPosition);
-		Assert.DoesNotContain(t, MoveTo.elements);
+		Assert.False(MoveTo.elements.Contains(t));
 	}
 }
