@@ -50,13 +50,7 @@ public class FinalStageLayer : MonoBehaviour
 
 	public IEnumerator ShakeScreen()
 	{
-		Vector3 position = transform.position;
-		for (int i = 0; i < 8; i++)
-		{
-			transform.position = position + new Vector3(Random.Range(-12f, 12f), Random.Range(-12f, 12f), 0f);
-			yield return null;
-		}
-		transform.position = position;
+		return GameLayer.ShakeScreen(transform);
 	}
 
 	public void FinalCorkAura()

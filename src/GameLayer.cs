@@ -1170,13 +1170,19 @@ public class GameLayer : MonoBehaviour
 
 	public IEnumerator ShakeScreen()
 	{
-		Vector3 position = transform.position;
+		return ShakeScreen(transform);
+	}
+
+	/// <summary>Shakes a layer for a few frames and puts it back where it was.</summary>
+	public static IEnumerator ShakeScreen(Transform layer)
+	{
+		Vector3 position = layer.position;
 		for (int i = 0; i < 8; i++)
 		{
-			transform.position = position + new Vector3(Random.Range(-12f, 12f), Random.Range(-12f, 12f), 0f);
+			layer.position = position + new Vector3(Random.Range(-12f, 12f), Random.Range(-12f, 12f), 0f);
 			yield return null;
 		}
-		transform.position = position;
+		layer.position = position;
 	}
 
 	public void CreateWhiteScreen()
