@@ -18,11 +18,17 @@ public static class Program
 	/// <summary>The main scene and the manager prefab; the first frame then runs StartGame.Start.</summary>
 	public static void Boot()
 	{
-		Resources.RegisterPrefab("layers/game_manager", () =>
-			new GameObject("game_manager", typeof(GameManager), typeof(SceneManager), typeof(CacheManager), typeof(InputManager)));
+		RegisterManagerPrefab();
 		GameObject camera = new GameObject("Main Camera", typeof(Camera), typeof(FullScreenPlayback));
 		camera.tag = "MainCamera";
 		camera.transform.position = new Vector3(0f, 0f, -10f);
 		new GameObject("StartGame", typeof(StartGame));
+	}
+
+	/// <summary>The "layers/game_manager" prefab: the object holding the managers that the code looks up on it.</summary>
+	public static void RegisterManagerPrefab()
+	{
+		Resources.RegisterPrefab("layers/game_manager", () =>
+			new GameObject("game_manager", typeof(GameManager), typeof(SceneManager), typeof(CacheManager), typeof(InputManager)));
 	}
 }

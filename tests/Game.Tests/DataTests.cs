@@ -6,18 +6,6 @@ using Xunit;
 // The shipped data files, each read through the game's own reader.
 public class DataTests : EngineTest
 {
-	static void Managers()
-	{
-		Resources.RegisterPrefab("layers/game_manager", () =>
-		{
-			GameObject g = new GameObject("game_manager");
-			g.AddComponent<GameManager>();
-			g.AddComponent<CacheManager>();
-			g.AddComponent<InputManager>();
-			return g;
-		});
-	}
-
 	[Fact]
 	public void StringsReadLocalizableAndCreditsWithFallbacks()
 	{

@@ -26,16 +26,131 @@ public class GameLayerTests : EngineTest
 		Assert.False(layer.enemyGrid.IsNextJumpWall());
 	}
 
-	[Fact]
-	public void TheMedalFollowsTheStageTimes()
+	static void Prefab(string path, params System.Type[] components)
 	{
-		GameLayer layer = Battle("map01_stage01");
-		layer.battleTime = 80f;
-		Assert.Equal(Config.MedalType.Gold, layer.MedalForTime());
+		Resources.RegisterPrefab(path, () => new GameObject(path, components));
+	}
+
+	static Transform Child(Transform parent, string name, params System.Type[] components)
+	{
+		Transform child = new GameObject(name, components).transform;
+		child.parent = parent;
+		return child;
+	}
+
+	// The battle with the managers, and the candy menu whose items its end saves. A prefab
+	// stand-in has only the children and components that the path touches.
+	static GameLayer BattleToEnd(string stage)
+	{
+		SceneChangeTo("map_scene");
+		AudioManager.Initialize();
+		AudioManager.SetAudioCategoryValue("Popup", 1);
+		GameLayer layer = Battle(stage);
+		Resources.RegisterPrefab("objects/candy_menu", () =>
+		{
+			Transform menu = new GameObject("candy_menu", typeof(SpriteRenderer)).transform;
+			Transform gum = Child(menu, "gum_menu");
+			foreach (string name in new[] { "red", "blue", "green", "yellow", "orange", "purple", "pink", "obj1", "obj2" })
+			{
+				Transform button = Child(Child(name.StartsWith("obj") ? gum : menu, "button_" + name, typeof(MenuButton)), "button");
+				Child(button, "numbers", typeof(Numbers)).GetComponent<Numbers>().sprites = new Sprite[10];
+				Child(button, "colorbind");
+				Child(button, "no_candy");
+				Child(button, "image", typeof(SpriteRenderer));
+			}
+			return menu.gameObject.AddComponent<CandyLayer>().gameObject;
+		});
+		Prefab("particles/candy_menu_rotation", typeof(ParticleSystem));
+		Prefab("objects/input_cooldown", typeof(InputCooldown));
+		layer.gameUIA = Make<GameUI>();
+		layer.gameUIA.candyMenu = CandyLayer.CandyMenu(Vector3.zero);
+		layer.gamePlayerDataA = layer.currentTurnGamePlayerData_ = new GamePlayerData();
+		layer.gamePlayerDataA.InitWithGold(PlayerData.GetThis().gold, 0, false);
+		return layer;
+	}
+
+	[Fact]
+	public void TheCompleteGivesTheCityItsMedalAndTimeKeepsTheGoldAndLeavesForTheMap()
+	{
+		PlayerData playerData = PlayerData.GetThis();
+		playerData.currentCity = "city01";
+		playerData.gold = 100;
+		GameLayer layer = BattleToEnd("map01_stage01");
+		layer.currentTurnGamePlayerData_.gold = 400;
 		layer.battleTime = 150f;
-		Assert.Equal(Config.MedalType.Silver, layer.MedalForTime());
-		layer.battleTime = 200f;
-		Assert.Equal(Config.MedalType.Bronze, layer.MedalForTime());
+
+		layer.GameCompleteDidFinish();
+		EngineLoop.RunFrames(150);
+
+		Assert.Equal(Config.MedalType.Silver, playerData.MedalForCity("city01", "map01"));
+		Assert.Equal(2, playerData.ObtainedStars());
+		Assert.Equal(150f, playerData.TimeForCity("city01", "map01"));
+		Assert.Equal(400, playerData.gold);
+		Assert.Equal(300, playerData.totalGold);
+		Assert.Equal(GameLayer.GameStatus.Complete, playerData.endGameStatus);
+		Assert.NotNull(GameObject.Find("map_scene"));
+	}
+
+	// The puzzle is lost when its spells run out. The gum owned is offered and thrown, and the
+	// battle goes on; lost again with no gum and no gold, the banner ends it.
+	[Fact]
+	public void AGumContinuesTheLostBattleAndWithoutOneTheBattleEnds()
+	{
+		PlayerData.GetThis().chewingGum = 1;
+		GameLayer layer = BattleToEnd("map01_stage03");
+		Transform shooter = Child(layer.transform, "shooter", typeof(Animator));
+		Child(shooter, "trigger", typeof(TriggerAura));
+		Transform spellReady = Child(layer.transform, "spell_ready_obj");
+		Child(spellReady, "Spell", typeof(Animator));
+		Child(spellReady, "Pulse Aura", typeof(Animator), typeof(SpriteRenderer));
+		Child(spellReady, "spell_ready", typeof(ParticleSystem));
+		spellReady.gameObject.AddComponent<SpellReady>();
+		Child(layer.transform, "spell", typeof(SpellFired));
+		Prefab("objects/aiming_arrow", typeof(AimingArrow), typeof(SpriteRenderer));
+		layer.InitShooter();
+		Make<WitchGame>();
+		Prefab("witch/Witch_normal", typeof(Animator));
+		layer.SetupDressAndSpellbooks();
+		layer.SetupWitch();
+		Prefab("objects/event_game_over", typeof(EventGameOver));
+		Resources.RegisterPrefab("popups/popup", () =>
+		{
+			Transform popup = new GameObject("popup").transform;
+			Child(popup, "text", typeof(TextMesh), typeof(MeshRenderer));
+			foreach (string name in new[] { "firstButton", "secondButton" })
+				Child(Child(Child(popup, name, typeof(MenuButton)), "button"), "text", typeof(TextMesh), typeof(MeshRenderer));
+			return popup.gameObject;
+		});
+		Prefab("objects/bubblegum", typeof(ChewingGum), typeof(SpriteRenderer));
+		Prefab("particles/chewing_gum_scaling", typeof(ParticleSystem));
+		Resources.RegisterPrefab("messages/game_over", () =>
+		{
+			Transform banner = new GameObject("game_over", typeof(MessageGameOver)).transform;
+			Child(banner, "Singleplayer");
+			Child(banner, "Multiplayer");
+			Child(banner, "Text", typeof(TextMesh), typeof(MeshRenderer));
+			return banner.gameObject;
+		});
+		Prefab("messages/magic_circle_message", typeof(SpriteRenderer));
+		layer.spellsShoot = 8;
+
+		layer.MakeNextSpellReady();
+		Assert.Equal(GameLayer.GameStatus.Over, layer.gameStatus);
+		layer.GameOverEventDidFinish();
+		layer.transform.Find("popup/firstButton").GetComponent<MenuButton>().Do();
+
+		Assert.Equal(GameLayer.GameStatus.Idle, layer.gameStatus);
+		Assert.False(layer.HasChewingGum());
+		Assert.NotNull(GameObject.Find("bubblegum"));
+
+		layer.MakeNextSpellReady();
+		layer.GameOverEventDidFinish();
+		EngineLoop.RunFrames(450);
+
+		Assert.Null(layer.GetComponentInChildren<Popup>());
+		Assert.Equal(0, PlayerData.GetThis().chewingGum);
+		Assert.Equal(GameLayer.GameStatus.Over, PlayerData.GetThis().endGameStatus);
+		Assert.NotNull(GameObject.Find("map_scene"));
 	}
 
 	[Fact]

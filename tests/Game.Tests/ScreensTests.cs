@@ -3,39 +3,10 @@ using Xunit;
 
 public class ScreensTests : EngineTest
 {
-	// The managers and the fade that a scene change runs through; the layer it loads is marked by
-	// a child of its own name.
-	static void Managers(string layerPrefab)
-	{
-		Resources.RegisterPrefab("layers/game_manager", () =>
-		{
-			GameObject g = new GameObject("game_manager");
-			g.AddComponent<GameManager>();
-			g.AddComponent<CacheManager>();
-			g.AddComponent<SceneManager>();
-			g.AddComponent<InputManager>();
-			return g;
-		});
-		new GameObject("camera") { tag = "MainCamera" }.AddComponent<Camera>();
-		Resources.RegisterPrefab("objects/LoadingScreen", () =>
-		{
-			GameObject loading = new GameObject("LoadingScreen");
-			new GameObject("loading_logo").transform.parent = loading.transform;
-			new GameObject("background").AddComponent<SpriteRenderer>().transform.parent = loading.transform;
-			return loading.AddComponent<LoadingScreen>().gameObject;
-		});
-		Resources.RegisterPrefab("layers/" + layerPrefab, () =>
-		{
-			GameObject layer = new GameObject(layerPrefab);
-			new GameObject(layerPrefab).transform.parent = layer.transform;
-			return layer;
-		});
-	}
-
 	[Fact]
 	public void TheSecretBonusIsMarkedPlayedForItsMapAtItsEnd()
 	{
-		Managers("map_scene");
+		SceneChangeTo("map_scene");
 		PlayerData playerData = PlayerData.GetThis();
 		playerData.currentMap = "map02";
 		playerData.currentCityStage = "map02_secretBonus";
@@ -58,7 +29,7 @@ public class ScreensTests : EngineTest
 	[Fact]
 	public void TheFinalStageHandsOnToTheCredits()
 	{
-		Managers("credits_layer");
+		SceneChangeTo("credits_layer");
 		FinalStageLayer layer = Make<FinalStageLayer>();
 
 		layer.StartCoroutine(layer.WhiteScreen());

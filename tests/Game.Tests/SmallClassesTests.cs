@@ -4,20 +4,6 @@ using Xunit;
 
 public class SmallClassesTests : EngineTest
 {
-	static CacheManager Managers()
-	{
-		Resources.RegisterPrefab("layers/game_manager", () =>
-		{
-			GameObject g = new GameObject("game_manager");
-			g.AddComponent<GameManager>();
-			g.AddComponent<CacheManager>();
-			g.AddComponent<SceneManager>();
-			g.AddComponent<InputManager>();
-			return g;
-		});
-		return CacheManager.GetThis();
-	}
-
 	[Fact]
 	public void DelayDestroyReturnsAPooledObjectToItsPoolAfterTheDelay()
 	{
@@ -49,19 +35,10 @@ public class SmallClassesTests : EngineTest
 	}
 
 	// MapPopups' confirmation popups call the choices; the menu itself is a prefab, so it stays
-	// inactive here. Each choice leaves the battle through SceneManager, and the layer it loads is
-	// marked by a child of its own name, as registered prefabs outlive a test.
+	// inactive here. Each choice leaves the battle through SceneManager.
 	static Transform RunChoice(string layerPrefab, Action<PauseMenu> choice)
 	{
-		Managers();
-		new GameObject("camera") { tag = "MainCamera" }.AddComponent<Camera>();
-		Resources.RegisterPrefab("objects/LoadingScreen", () => new GameObject("LoadingScreen").AddComponent<LoadingScreen>().gameObject);
-		Resources.RegisterPrefab("layers/" + layerPrefab, () =>
-		{
-			GameObject layer = new GameObject(layerPrefab);
-			new GameObject(layerPrefab).transform.parent = layer.transform;
-			return layer;
-		});
+		SceneChangeTo(layerPrefab);
 		GameObject menu = new GameObject("pause_menu");
 		menu.SetActive(false);
 
