@@ -17,7 +17,8 @@ public class Config
 		Bomb = kBombA, Bomb2 = kBombB, White = kWhite, Grey = kGrey
 	};
 
-	public enum MedalType { None = 0, Bronze, Silver, Gold };
+	// Tens: CrystalballDialog fills the medal picture by the value divided by 10.
+	public enum MedalType { None = 0, Bronze = 10, Silver = 20, Gold = 30 };
 
 	// Clockwise from the top, as the hex neighbours of a grid cell.
 	public enum Latitude { N = 0, NE, SE, S, SW, NW, None };
