@@ -53,7 +53,6 @@ namespace UnityEngine
 				if (this is MonoBehaviour b && b.awoken && gameObject.activeInHierarchy) EngineLoop.CallMessage(b, value ? "OnEnable" : "OnDisable");
 			}
 		}
-		public bool isActiveAndEnabled => isEnabled && gameObject.activeInHierarchy;
 	}
 
 	public partial class MonoBehaviour : Behaviour
@@ -61,7 +60,6 @@ namespace UnityEngine
 		internal bool awoken, started;
 		internal List<Coroutine> coroutines = new List<Coroutine>();
 		internal List<EngineLoop.Invocation> invocations = new List<EngineLoop.Invocation>();
-		public bool useGUILayout { get; set; }
 
 		internal void ResetRuntimeState()
 		{
@@ -101,6 +99,5 @@ namespace UnityEngine
 		public bool IsInvoking(string methodName) { return invocations.Exists(i => i.method == methodName); }
 		public bool IsInvoking() { return invocations.Count > 0; }
 
-		public static void print(object message) { Debug.Log(message); }
 	}
 }

@@ -13,9 +13,7 @@ namespace UnityEngine
 		internal bool destroyed;
 		string objectName = "";
 		public virtual string name { get => objectName; set => objectName = value; }
-		public HideFlags hideFlags { get; set; }
 
-		public int GetInstanceID() { return id; }
 		public override string ToString() { return name + " (" + GetType().Name + ")"; }
 		public override bool Equals(object other) { return other is Object o ? this == o : other == null && !this; }
 		public override int GetHashCode() { return id; }
@@ -36,7 +34,6 @@ namespace UnityEngine
 			if (IsNull(obj)) return;
 			EngineLoop.ScheduleDestroy(obj, Time.time + t);
 		}
-		public static void DestroyImmediate(Object obj) { if (!IsNull(obj)) EngineLoop.DestroyNow(obj); }
 		public static void DontDestroyOnLoad(Object target) { }
 
 		public static T Instantiate<T>(T original) where T : Object { return (T)Clone(original, null); }
@@ -93,5 +90,4 @@ namespace UnityEngine
 		internal virtual void OnDestroyedByEngine() { destroyed = true; }
 	}
 
-	[Flags] public enum HideFlags { None = 0, HideAndDontSave = 61 }
 }

@@ -14,8 +14,6 @@ namespace UnityEngine
 		public static float unscaledDeltaTime { get; private set; }
 		public static float timeScale { get; set; } = 1f;
 		public static int frameCount { get; private set; }
-		public static float realtimeSinceStartup => unscaledTime;
-		public static float timeSinceLevelLoad => time;
 		public static float fixedDeltaTime { get; set; } = 0.02f;
 		internal static void Advance(float step)
 		{
@@ -35,28 +33,17 @@ namespace UnityEngine
 		public static void LogError(object message) { EngineLoop.Write("Error: " + message); }
 		public static void LogError(object message, Object context) { LogError(message); }
 		public static void LogException(Exception exception) { EngineLoop.LogException(exception); }
-		public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
 		public static void Break() { }
-		public static bool isDebugBuild => false;
 	}
 
-	public enum RuntimePlatform { WindowsPlayer, OSXPlayer, LinuxPlayer, WindowsEditor, OSXEditor, LinuxEditor, IPhonePlayer, Android }
 	public enum SystemLanguage { English, Spanish, French, German, Italian, Portuguese, Russian, Japanese, Chinese, Korean, Unknown }
 	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
 
 	public static partial class Application
 	{
-		public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
 		public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
 		public static NetworkReachability internetReachability => NetworkReachability.NotReachable;
-		public static bool isEditor => false;
 		public static bool isPlaying => true;
-		public static bool isMobilePlatform => false;
-		public static int targetFrameRate { get; set; } = -1;
-		public static bool runInBackground { get; set; }
-		public static string persistentDataPath => Path.GetDirectoryName(PlayerPrefs.FilePath);
-		public static string dataPath => AppContext.BaseDirectory;
 		public static string streamingAssetsPath => Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
 		public static string version => "1.0";
 		public static bool quitRequested { get; private set; }
@@ -69,13 +56,8 @@ namespace UnityEngine
 	{
 		public static int width { get; set; } = 1280;
 		public static int height { get; set; } = 720;
-		public static bool fullScreen { get; set; }
-		public static bool showCursor { get; set; } = true;
-		public static int sleepTimeout { get; set; }
-		public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
 	}
 
-	public static class SleepTimeout { public const int NeverSleep = -1; public const int SystemSetting = -2; }
 
 	/// <summary>A real key-value store, saved to the file at FilePath by Save() and read back at start.</summary>
 	public static partial class PlayerPrefs
@@ -117,7 +99,6 @@ namespace UnityEngine
 	public partial class TextAsset : Object
 	{
 		public string text { get; private set; }
-		public byte[] bytes => System.Text.Encoding.UTF8.GetBytes(text);
 		public TextAsset() : this("") { }
 		public TextAsset(string text) { this.text = text; }
 	}
@@ -126,7 +107,6 @@ namespace UnityEngine
 	{
 		public bool isDone { get; internal set; } = true;
 		public float progress => isDone ? 1f : 0f;
-		public bool allowSceneActivation { get; set; } = true;
 		public int priority { get; set; }
 	}
 	public class ResourceRequest : AsyncOperation { public Object asset { get; internal set; } }
@@ -153,7 +133,6 @@ namespace UnityEngine
 		public static ResourceRequest LoadAsync(string path) { return new ResourceRequest { asset = Load(path) }; }
 		public static ResourceRequest LoadAsync<T>(string path) where T : Object { return new ResourceRequest { asset = Load(path, typeof(T)) }; }
 		public static T[] LoadAll<T>(string path) where T : Object { T one = Load<T>(path); return one == null ? new T[0] : new[] { one }; }
-		public static void UnloadAsset(Object asset) { }
 		public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation(); }
 
 		static Object Find(string path, Type type)
