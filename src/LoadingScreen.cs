@@ -21,11 +21,11 @@ public class LoadingScreen : MonoBehaviour {
         return loading_screen;
     }
 
-    public static void ShowWhiteScreenInNode(bool initialFade = false, GameObject endTarget = null, string endSelector = "", float fadeDuration = 0.45f) {
+    public static void ShowWhiteScreenInNode(bool initialFade = true, GameObject endTarget = null, string endSelector = "", float fadeDuration = 0.45f) {
         LoadingScreen.GetThis().Init(Color.white, false, fadeDuration, initialFade, endTarget, endSelector);
     }
     
-    public static void ShowBlackScreenInNode(bool initialFade = false, GameObject endTarget = null, string endSelector = null, float fadeDuration = 0.15f) {
+    public static void ShowBlackScreenInNode(bool initialFade = true, GameObject endTarget = null, string endSelector = null, float fadeDuration = 0.15f) {
         LoadingScreen.GetThis().Init(Color.black, true, fadeDuration, initialFade, endTarget, endSelector);
 	}
 	

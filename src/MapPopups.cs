@@ -150,6 +150,7 @@ public class PopupBuyCookingIngredients : Popup
 	protected override void Confirm()
 	{
 		base.Confirm();
+		PlayerData.GetThis().gold -= (int)System.Convert.ToSingle(InAppPurchaseManager.GetThis().ProductPrice("iap_sp_chewinggums"));
 		DidBuyItem();
 	}
 

@@ -676,7 +676,7 @@ public class ShopLayer : MonoBehaviour {
 		// ProcessItem set a pinyata stage; the city name is appended and the shop closes into the
 		// pinyata scene instead of refreshing.
 		if (PlayerData.GetThis().currentCityStage.StartsWith("pinyata")) {
-            PlayerData.GetThis().currentCityStage = PlayerData.GetThis().currentCityStage + "__" + city.name;
+            PlayerData.GetThis().currentCityStage = PlayerData.GetThis().currentCityStage + "_" + city.name;
 			SceneManager.GetThis().ChangeLayer("RunPinyataScene");
             Close();
             AudioManager.PlaySound(SFX_blacktext_click);
