@@ -41,7 +41,7 @@ public class GameLayer : MonoBehaviour
 	public Hashtable stageDictionary;
 	public GamePlayerData gamePlayerDataA;
 	public GamePlayerData gamePlayerDataB;
-	public GamePlayerData currentTurnGamePlayerData_;
+	GamePlayerData currentTurnData;
 	public GameUI gameUIA;
 	public GameUI gameUIB;
 	public EnemyGrid enemyGrid;
@@ -117,6 +117,13 @@ public class GameLayer : MonoBehaviour
 		get { return currentTurnGamePlayerData_; }
 	}
 
+	// The boss layer sets up only gamePlayerDataA, whose turn it always is.
+	public GamePlayerData currentTurnGamePlayerData_
+	{
+		get { return currentTurnData ?? gamePlayerDataA; }
+		set { currentTurnData = value; }
+	}
+
 	// A cached layer is only deactivated, so it stops being the battle as soon as it is.
 	void OnDisable()
 	{
@@ -129,9 +136,14 @@ public class GameLayer : MonoBehaviour
 		if (gameStatus != GameStatus.Idle && gameStatus != GameStatus.SpellReady && gameStatus != GameStatus.CandyMenu)
 			return;
 		battleTime += Time.deltaTime;
-		float timeLimit = MJsonTools.GetFloat(stageDictionary, "TimeLimit", 0f);
-		if (timeLimit > 0f && battleTime > timeLimit && gameStatus == GameStatus.SpellReady)
+		if (TimeIsUp() && gameStatus == GameStatus.SpellReady)
 			GameOver();
+	}
+
+	bool TimeIsUp()
+	{
+		float timeLimit = MJsonTools.GetFloat(stageDictionary, "TimeLimit", 0f);
+		return timeLimit > 0f && battleTime > timeLimit;
 	}
 
 #region init
@@ -181,6 +193,7 @@ public class GameLayer : MonoBehaviour
 
 	IEnumerator LoadStage()
 	{
+		DestroyOld(transform, "screen_collider");
 		screenCollider = CacheManager.GetThis().GetFromCache("screen_collider", "objects").transform;
 		screenCollider.parent = transform;
 		PositionUtilities.SetZ(screenCollider, -500f, true);
@@ -193,7 +206,7 @@ public class GameLayer : MonoBehaviour
 			background.name = "backgroundImage";
 			background.parent = transform;
 		}
-		string music = stageDictionary.GetKey<string>("Music");
+		string music = stageDictionary.GetKey<string>("BackgroundMusic");
 		if (music != null)
 			AudioManager.PlayMusic(Resources.Load("Sounds/OST/" + music) as AudioClip, "Music", false);
 
@@ -250,6 +263,14 @@ public class GameLayer : MonoBehaviour
 		}
 	}
 
+	// A reused layer still holds these from its last battle.
+	static void DestroyOld(Transform parent, string name)
+	{
+		foreach (Transform child in parent)
+			if (child.name == name)
+				Destroy(child.gameObject);
+	}
+
 	public void SetupDressAndSpellbooks()
 	{
 		equippedDress = PlayerData.GetThis().dress;
@@ -281,6 +302,7 @@ public class GameLayer : MonoBehaviour
 
 	Warlock AddWarlock(Warlock.Type type, string slot)
 	{
+		DestroyOld(transform.Find(slot), "Warlock");
 		Warlock warlock = Warlock.WarlockForType(type);
 		if (warlock != null)
 		{
@@ -331,6 +353,7 @@ public class GameLayer : MonoBehaviour
 		InputManager input = InputManager.GetThis();
 		input.AddTouchListener(shooter, (bool touch, Vector2 pos) => OnTouchShooter(touch));
 		input.AddMoveListener(shooter, (Vector2 pos, int touchId) => OnMoveShooter(pos));
+		input.AddCancelListener(shooter, (bool cancel, Vector2 pos) => CancelAiming());
 		input.AddTouchListener(spell_ready.gameObject, (bool touch, Vector2 pos) => OnTouchCandyMenu(touch));
 		input.AddTouchListener(screenCollider.gameObject, (bool touch, Vector2 pos) => OnTouchScreen(touch, pos));
 		input.AddButtonListener(gameObject, (bool press) => OnButtonShoot(press, Vector2.zero), InputButtonListener.ButtonType.Shoot);
@@ -343,6 +366,7 @@ public class GameLayer : MonoBehaviour
 		input.AddAxisListener(gameObject, (float axis) => OnButtonPointY(axis, InputButtonListener.ButtonType.DigitalPointY), InputButtonListener.ButtonType.DigitalPointY);
 		input.AddAxisListener(gameObject, (float axis) => OnButtonPointX(axis, InputButtonListener.ButtonType.AnalogPointX), InputButtonListener.ButtonType.AnalogPointX);
 		input.AddAxisListener(gameObject, (float axis) => OnButtonPointX(axis, InputButtonListener.ButtonType.DigitalPointX), InputButtonListener.ButtonType.DigitalPointX);
+		DestroyOld(transform, "input_cooldown");
 		inputCooldownX = InputCooldown.Init(transform, InputButtonListener.ButtonType.AnalogPointX, InputButtonListener.ButtonType.DigitalPointX);
 		inputCooldownY = InputCooldown.Init(transform, InputButtonListener.ButtonType.AnalogPointY, InputButtonListener.ButtonType.DigitalPointY);
 	}
@@ -571,6 +595,7 @@ public class GameLayer : MonoBehaviour
 	/// </summary>
 	void EnemiesDidMove()
 	{
+		ShowWarning(enemyGrid.ColumnCount() == Config.GetThis().kMaxNumOfColumns);
 		if (enemyGrid.ColumnCount() > Config.GetThis().kMaxNumOfColumns)
 		{
 			if (electricBarrier)
@@ -585,6 +610,25 @@ public class GameLayer : MonoBehaviour
 		}
 		else if (cicleEndTarget != null)
 			cicleEndTarget.SendMessage(cicleEndSelector);
+	}
+
+	/// <summary>
+	/// One walk from the end the warning shows and the enemies scream, until they are pushed back
+	/// or the battle ends.
+	/// </summary>
+	void ShowWarning(bool show)
+	{
+		Transform warning = transform.Find("warning");
+		if (show && warning == null)
+		{
+			CacheManager.GetThis().GetFromCache("warning", "objects").transform.parent = transform;
+			enemyGrid.DoAllEnemiesScream();
+		}
+		else if (!show && warning != null)
+		{
+			CacheManager.GetThis().ReturnToCache(warning.gameObject);
+			enemyGrid.StopAllEnemiesScream();
+		}
 	}
 
 	public void electricBarrierDestructionDidFinish()
@@ -607,6 +651,7 @@ public class GameLayer : MonoBehaviour
 	public virtual void GameComplete()
 	{
 		gameStatus = GameStatus.CompleteWaitingForTreasures;
+		ShowWarning(false);
 		DeactivateAimingUI();
 		spell_ready.Deactivate();
 		CheckGameComplete();
@@ -684,6 +729,7 @@ public class GameLayer : MonoBehaviour
 	void GameOver()
 	{
 		gameStatus = GameStatus.Over;
+		ShowWarning(false);
 		DeactivateAimingUI();
 		spell_ready.Deactivate();
 		EventGameOver.GetThis().Init(enemyGrid.enemiesForGameOver());
@@ -691,13 +737,14 @@ public class GameLayer : MonoBehaviour
 
 	/// <summary>
 	/// A chewing gum continues the battle: one owned is offered, or one to buy if the gold is
-	/// there. The tutorials have no continue.
+	/// there. The tutorials and a battle out of time have no continue.
 	/// </summary>
 	public void GameOverEventDidFinish()
 	{
-		if (!isTutorialGame && HasChewingGum())
+		bool canContinue = !isTutorialGame && !TimeIsUp();
+		if (canContinue && HasChewingGum())
 			PopupGameOverContinue.Init(transform);
-		else if (!isTutorialGame && currentTurnGamePlayerData_.gold >= ShopLayer.GetThis().shopInGameChewingGumPrice)
+		else if (canContinue && currentTurnGamePlayerData_.gold >= ShopLayer.GetThis().shopInGameChewingGumPrice)
 			PopupGameoverBuyChewingGums.Init(transform);
 		else
 			DidNotBuyContinue();
@@ -962,6 +1009,18 @@ public class GameLayer : MonoBehaviour
 			updateAimingAngleWithTouchPoint(pos.y);
 	}
 
+	/// <summary>
+	/// A drag off the shooter drops the aim: the release there shoots nothing.
+	/// </summary>
+	public void CancelAiming()
+	{
+		if (!triggerAura.bActive)
+			return;
+		triggerAura.deactivateAura();
+		updateAimingAngleWithTouchPoint(0f);
+		AudioManager.PlaySound(SFX_spell_cancel);
+	}
+
 	public void updateAimingAngleWithTouchPoint(float posY)
 	{
 		posY = Mathf.Clamp(posY, bottomMargin, -bottomMargin);
@@ -1060,6 +1119,9 @@ public class GameLayer : MonoBehaviour
 		waitingForTouch = true;
 		touchAction = action;
 		screenCollider.gameObject.SetActive(true);
+		// Nostradamus' slide takes the collider's touch; the warlock tutorials keep their own.
+		if (!(this is TutorialWarlockLayer))
+			InputManager.GetThis().AddTouchListener(screenCollider.gameObject, (bool touch, Vector2 pos) => OnTouchScreen(touch, pos));
 	}
 
 	public virtual void stopWaitingForTouch()
@@ -1141,6 +1203,7 @@ public class GameLayer : MonoBehaviour
 	public virtual void WarlockShootDidEnd()
 	{
 		activeWarlock = null;
+		ShowWarning(enemyGrid.ColumnCount() == Config.GetThis().kMaxNumOfColumns);
 		CheckForNextCicleWithEndTarget(gameObject, "SpellReadyAgain");
 	}
 

@@ -724,7 +724,7 @@ public class TutorialBasicLayer : GameLayer {
 			if (!canceled) {
 				AudioManager.PlaySound(SFX_spell_cancel);
 			}
-			triggerAura.deactivateAura();
+			CancelAiming();
 		}
 	}
 

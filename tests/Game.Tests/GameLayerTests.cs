@@ -91,13 +91,10 @@ public class GameLayerTests : EngineTest
 		Assert.NotNull(GameObject.Find("map_scene"));
 	}
 
-	// The puzzle is lost when its spells run out. The gum owned is offered and thrown, and the
-	// battle goes on; lost again with no gum and no gold, the banner ends it.
-	[Fact]
-	public void AGumContinuesTheLostBattleAndWithoutOneTheBattleEnds()
+	// The battle's shooter, witch and the game over's banner, popups and gum.
+	static GameLayer ArmedBattle(string stage)
 	{
-		PlayerData.GetThis().chewingGum = 1;
-		GameLayer layer = BattleToEnd("map01_stage03");
+		GameLayer layer = BattleToEnd(stage);
 		Transform shooter = Child(layer.transform, "shooter", typeof(Animator));
 		Child(shooter, "trigger", typeof(TriggerAura));
 		Transform spellReady = Child(layer.transform, "spell_ready_obj");
@@ -132,6 +129,16 @@ public class GameLayerTests : EngineTest
 			return banner.gameObject;
 		});
 		Prefab("messages/magic_circle_message", typeof(SpriteRenderer));
+		return layer;
+	}
+
+	// The puzzle is lost when its spells run out. The gum owned is offered and thrown, and the
+	// battle goes on; lost again with no gum and no gold, the banner ends it.
+	[Fact]
+	public void AGumContinuesTheLostBattleAndWithoutOneTheBattleEnds()
+	{
+		PlayerData.GetThis().chewingGum = 1;
+		GameLayer layer = ArmedBattle("map01_stage03");
 		layer.spellsShoot = 8;
 
 		layer.MakeNextSpellReady();
@@ -151,6 +158,22 @@ public class GameLayerTests : EngineTest
 		Assert.Equal(0, PlayerData.GetThis().chewingGum);
 		Assert.Equal(GameLayer.GameStatus.Over, PlayerData.GetThis().endGameStatus);
 		Assert.NotNull(GameObject.Find("map_scene"));
+	}
+
+	// The gum gives no time back, so a battle out of time ends with no continue offered.
+	[Fact]
+	public void ABattleOutOfTimeEndsWithoutTheGumContinue()
+	{
+		PlayerData.GetThis().chewingGum = 1;
+		GameLayer layer = ArmedBattle("map01_stage02");
+		layer.MakeNextSpellReadyWithColor(Config.SpriteColor.kRed, false);
+		layer.battleTime = 120f;
+		EngineLoop.RunFrame();
+
+		Assert.Equal(GameLayer.GameStatus.Over, layer.gameStatus);
+		layer.GameOverEventDidFinish();
+		Assert.Null(layer.GetComponentInChildren<Popup>());
+		Assert.NotNull(layer.GetComponentInChildren<MessageGameOver>());
 	}
 
 	[Fact]
