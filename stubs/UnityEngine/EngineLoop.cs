@@ -51,6 +51,9 @@ namespace UnityEngine
 			List<MonoBehaviour> behaviours = Behaviours();
 			foreach (MonoBehaviour b in behaviours)
 				if (Runs(b) && !b.started) { b.started = true; CallMessage(b, "Start"); }
+			// as many fixed steps as the game time has passed, before Update
+			for (; Time.fixedTime + Time.fixedDeltaTime <= Time.time + 1e-4f; Time.fixedTime += Time.fixedDeltaTime)
+				foreach (MonoBehaviour b in behaviours) if (Runs(b) && b.started) CallMessage(b, "FixedUpdate");
 			foreach (MonoBehaviour b in behaviours) if (Runs(b) && b.started) CallMessage(b, "Update");
 			foreach (MonoBehaviour b in Behaviours()) StepCoroutines(b, false);
 			foreach (MonoBehaviour b in Behaviours()) if (b.gameObject.activeInHierarchy) RunInvocations(b);

@@ -15,13 +15,14 @@ namespace UnityEngine
 		public static float timeScale { get; set; } = 1f;
 		public static int frameCount { get; private set; }
 		public static float fixedDeltaTime { get; set; } = 0.02f;
+		internal static float fixedTime;
 		internal static void Advance(float step)
 		{
 			frameCount++;
 			unscaledDeltaTime = step; unscaledTime += step;
 			deltaTime = step * timeScale; time += deltaTime;
 		}
-		internal static void Reset() { time = unscaledTime = deltaTime = unscaledDeltaTime = 0f; timeScale = 1f; frameCount = 0; }
+		internal static void Reset() { time = unscaledTime = deltaTime = unscaledDeltaTime = fixedTime = 0f; timeScale = 1f; frameCount = 0; }
 	}
 
 	public static partial class Debug

@@ -51,3 +51,17 @@ public class JsonReaderTests
 		Assert.Equal(3, doc.toJson().hashtableFromJson().GetInt("a", "n"));
 	}
 }
+
+public class EngineJobTests : EngineTest
+{
+	[Fact]
+	public void ASpellFliesInFixedSteps()
+	{
+		Resources.RegisterPrefab("particles/spell_fired", () => new GameObject("spell_fired", typeof(ParticleSystem)));
+		Managers();
+		SpellFired spell = new GameObject("spell", typeof(Animator), typeof(SpriteRenderer)).AddComponent<SpellFired>();
+		spell.spellWithColor(Config.SpriteColor.kRed, new Vector2(100f, 0f), Vector2.zero);
+		EngineLoop.RunFrames(30);
+		Assert.Equal(50f, spell.transform.position.x, 0.5f);
+	}
+}
