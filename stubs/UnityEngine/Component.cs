@@ -85,7 +85,9 @@ namespace UnityEngine
 		public Coroutine StartCoroutine(string methodName, object value)
 		{
 			object r = EngineLoop.InvokeMethod(this, methodName, value, out bool found);
-			return r is IEnumerator e ? StartCoroutine(e) : null;
+			Coroutine c = r is IEnumerator e ? StartCoroutine(e) : null;
+			if (c != null) c.methodName = methodName;
+			return c;
 		}
 		public void StopCoroutine(Coroutine routine) { if (routine != null) routine.Stop(); }
 		public void StopCoroutine(IEnumerator routine) { foreach (Coroutine c in coroutines.ToArray()) if (c.Runs(routine)) c.Stop(); }

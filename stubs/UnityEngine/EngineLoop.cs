@@ -169,7 +169,7 @@ namespace UnityEngine
 		readonly MonoBehaviour owner;
 		readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
 		readonly IEnumerator first;
-		internal string methodName;
+		internal string methodName; // set only when started by name
 		internal bool done, waitsForEndOfFrame;
 		float waitUntil = -1f;
 		int lastFrame = -1;
@@ -181,13 +181,6 @@ namespace UnityEngine
 		{
 			this.owner = owner; first = routine;
 			stack.Push(routine);
-			methodName = MethodNameOf(routine);
-		}
-		static string MethodNameOf(IEnumerator e)
-		{
-			string n = e.GetType().Name;
-			int a = n.IndexOf('<'), b = n.IndexOf('>');
-			return a >= 0 && b > a ? n.Substring(a + 1, b - a - 1) : n;
 		}
 		internal bool Runs(IEnumerator e) { return first == e || stack.Contains(e); }
 		internal void Stop() { done = true; owner.coroutines.Remove(this); }

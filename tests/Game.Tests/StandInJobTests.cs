@@ -64,4 +64,15 @@ public class EngineJobTests : EngineTest
 		EngineLoop.RunFrames(30);
 		Assert.Equal(50f, spell.transform.position.x, 0.5f);
 	}
+
+	[Fact]
+	public void StopCoroutineByNameLeavesOneStartedFromAnIEnumerator()
+	{
+		var runner = Make<MoveTo>();
+		Transform t = new GameObject("moved").transform;
+		runner.StartCoroutine(MoveTo.Run(t, 0.5f, new Vector3(10f, 0f, 0f)));
+		runner.StopCoroutine("Run");
+		EngineLoop.RunFrames(40);
+		Assert.Equal(new Vector3(10f, 0f, 0f), t.localPosition);
+	}
 }
