@@ -138,6 +138,7 @@ namespace UnityEngine
 
 		static Object Find(string path, Type type)
 		{
+			if (Path.GetFileName(path) == "") return null;
 			if (type == typeof(Object) || type == typeof(TextAsset))
 			{
 				foreach (string ext in new[] { ".json", ".txt", "" })
@@ -148,12 +149,14 @@ namespace UnityEngine
 				if (type == typeof(TextAsset)) return null;
 			}
 			if (prefabs.TryGetValue(path, out Func<GameObject> build) && (type == typeof(Object) || type == typeof(GameObject))) return EngineLoop.BuildAsset(build);
-			// art and sound that is not here: a blank placeholder of the asked type (by folder when untyped), named after its path
+			// art and sound that is not here: a blank placeholder of the asked type, named after its path; untyped, by folder
 			Type t = type;
 			if (type == typeof(Object))
 			{
 				string top = path.Split('/')[0].ToLowerInvariant();
-				t = top == "sounds" ? typeof(AudioClip) : top == "images" ? typeof(Sprite) : null;
+				// an untyped load of art is a prefab holding it
+				if (top == "images") return EngineLoop.BuildAsset(() => new GameObject("", typeof(SpriteRenderer)));
+				t = top == "sounds" ? typeof(AudioClip) : null;
 			}
 			if (t == null || t.IsAbstract || t == typeof(GameObject))
 			{
