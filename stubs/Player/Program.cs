@@ -19,7 +19,7 @@ public static class Program
 	public static void Boot()
 	{
 		RegisterManagerPrefab();
-		GameObject camera = new GameObject("Main Camera", typeof(Camera), typeof(FullScreenPlayback));
+		GameObject camera = new GameObject("Main Camera", typeof(Camera), typeof(CameraAdaptable), typeof(FullScreenPlayback));
 		camera.tag = "MainCamera";
 		camera.transform.position = new Vector3(0f, 0f, -10f);
 		new GameObject("StartGame", typeof(StartGame));
