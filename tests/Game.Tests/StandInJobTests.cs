@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Collections.Generic;
 using Steamworks;
 using SimpleJSON;
 using UnityEngine;
@@ -74,5 +75,48 @@ public class EngineJobTests : EngineTest
 		runner.StopCoroutine("Run");
 		EngineLoop.RunFrames(40);
 		Assert.Equal(new Vector3(10f, 0f, 0f), t.localPosition);
+	}
+
+	static void Click(float x, float y)
+	{
+		Input.mousePosition = new Vector3(x, y, 0f);
+		Input.SetMouseButton(0, true);
+		EngineLoop.RunFrame();
+		Input.SetMouseButton(0, false);
+		EngineLoop.RunFrame();
+	}
+
+	[Fact]
+	public void AClickOnAnObjectsColliderReachesItsTouchListenerOnly()
+	{
+		Managers();
+		new GameObject("camera") { tag = "MainCamera" }.AddComponent<Camera>();
+		GameObject button = new GameObject("button", typeof(BoxCollider2D));
+		var touches = new List<bool>();
+		InputManager.enabled = true;
+		InputManager.GetThis().AddTouchListener(button, (began, pos) => touches.Add(began));
+		Click(Screen.width / 2f, Screen.height / 2f);
+		Click(10f, 10f);
+		Assert.Equal(new[] { true, false }, touches);
+	}
+
+	[Fact]
+	public void SoundsTakeTheirCategorysVolumeLoopsStopAndMuteSilences()
+	{
+		Managers();
+		new GameObject("camera", typeof(Camera), typeof(CameraAdaptable)) { tag = "MainCamera" };
+		EngineLoop.RunFrame();
+		AudioManager.Initialize();
+		AudioManager.SetAudioCategoryValue("SFX", 0.5f);
+		AudioClip clip = Resources.Load<AudioClip>("Sounds/SFX/M002-MENU_CLICK");
+
+		Assert.Equal(0.5f, AudioManager.PlaySound(clip).volume);
+		AudioSource loop = AudioManager.PlaySound(clip, true);
+		EngineLoop.RunFrames(3);
+		Assert.True(loop.isPlaying);
+		AudioManager.StopLoopedSound(clip);
+		Assert.False(loop.isPlaying);
+		AudioManager.Mute(true);
+		Assert.Null(AudioManager.PlaySound(clip));
 	}
 }
