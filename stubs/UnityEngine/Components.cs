@@ -9,20 +9,15 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Field)] public class HideInInspector : Attribute { }
 	[AttributeUsage(AttributeTargets.Field)] public class SerializeField : Attribute { }
 
-	public partial class Sprite : Object { public Bounds bounds { get; set; } = new Bounds(Vector3.zero, Vector3.one); }
+	public partial class Sprite : Object { }
 	public partial class RenderTexture : Object { }
-	public partial class AudioClip : Object { public float length { get; set; } }
-	public partial class Font : Object { public Material material { get; set; } = new Material(); }
+	public partial class AudioClip : Object { }
+	public partial class Font : Object { public Material material { get; } = new Material(); }
 	public partial class Material : Object
 	{
 		readonly Dictionary<string, object> props = new Dictionary<string, object>();
-		public Material() { }
-		public Material(Material source) { if (source != null) color = source.color; }
-		public Color color { get; set; } = Color.white;
-		public void SetColor(string n, Color c) { props[n] = c; if (n == "_Color") color = c; }
 		public void SetFloat(string n, float f) { props[n] = f; }
 		public float GetFloat(string n) { return props.TryGetValue(n, out object o) ? (float)o : 0f; }
-		public void SetInt(string n, int i) { props[n] = (float)i; }
 		public bool HasProperty(string n) { return true; }
 	}
 	public partial class RuntimeAnimatorController : Object { }
@@ -39,8 +34,7 @@ namespace UnityEngine
 	{
 		public Sprite sprite { get; set; }
 		public Color color { get; set; } = Color.white;
-		public bool flipX { get; set; }
-		public override Bounds bounds => sprite == null ? new Bounds(transform.position, Vector3.zero) : new Bounds(transform.position, Vector3.Scale(transform.lossyScale, sprite.bounds.size));
+		public override Bounds bounds => sprite == null ? new Bounds(transform.position, Vector3.zero) : base.bounds;
 	}
 	public partial class MeshRenderer : Renderer { }
 	public partial class TextMesh : Component
@@ -48,7 +42,6 @@ namespace UnityEngine
 		public string text { get; set; } = "";
 		public Color color { get; set; } = Color.white;
 		public Font font { get; set; }
-		public int fontSize { get; set; }
 	}
 
 	public partial class AudioSource : Behaviour
@@ -59,23 +52,17 @@ namespace UnityEngine
 		public float pitch { get; set; } = 1f;
 		public bool loop { get; set; }
 		public bool playOnAwake { get; set; } = true;
-		public float time { get; set; }
 		/// <summary>A clip with no content plays for one frame and ends; a looping one plays until stopped.</summary>
-		public bool isPlaying => started >= 0f && (loop || Time.frameCount <= (int)started + 1 + (clip == null ? 0 : (int)(clip.length / EngineLoop.FixedStep)));
+		public bool isPlaying => started >= 0f && (loop || Time.frameCount <= (int)started + 1);
 		public void Play() { started = Time.frameCount; }
-		public void Play(ulong delay) { Play(); }
-		public void PlayOneShot(AudioClip c) { }
-		public void PlayOneShot(AudioClip c, float volumeScale) { }
 		public void Stop() { started = -1f; }
 		public void Pause() { started = -1f; }
 	}
 
 	public partial struct AnimatorStateInfo
 	{
-		internal string stateName; internal float time;
+		internal float time;
 		public float normalizedTime => time;
-		public float length => 1f;
-		public bool loop => false;
 	}
 	public partial class Animator : Behaviour
 	{
@@ -84,37 +71,20 @@ namespace UnityEngine
 		public RuntimeAnimatorController runtimeAnimatorController { get; set; }
 		public float speed { get; set; } = 1f;
 		public void Play(string stateName) { Play(stateName, -1, 0f); }
-		public void Play(string stateName, int layer) { Play(stateName, layer, 0f); }
 		public void Play(string stateName, int layer, float normalizedTime) { state = stateName; stateStart = Time.time - normalizedTime; }
-		public void Play(int hash) { state = hash.ToString(); stateStart = Time.time; }
-		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer) { return new AnimatorStateInfo { stateName = state, time = state == null ? 0f : Time.time - stateStart + 1f }; }
-		public void SetBool(string name, bool v) { parameters[name] = v; }
-		public bool GetBool(string name) { return parameters.TryGetValue(name, out object o) && o is bool b && b; }
+		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer) { return new AnimatorStateInfo { time = state == null ? 0f : Time.time - stateStart + 1f }; }
 		public void SetInteger(string name, int v) { parameters[name] = v; }
 		public void SetFloat(string name, float v) { parameters[name] = v; }
 		public void SetFloat(string name, float v, float dampTime, float deltaTime) { float c = GetFloat(name); parameters[name] = dampTime <= 0f ? v : c + (v - c) * Mathf.Clamp01(deltaTime / dampTime); }
 		public float GetFloat(string name) { return parameters.TryGetValue(name, out object o) && o is float f ? f : 0f; }
-		public void Update(float dt) { }
 	}
 
 	public partial class ParticleSystem : Component
 	{
-		bool playing;
-		public bool isPlaying => playing;
-		public bool loop { get; set; }
 		public Color startColor { get; set; } = Color.white;
-		public float duration { get; set; } = 1f;
 		public float emissionRate { get; set; }
-		public bool playOnAwake { get; set; }
-		public void Play() { playing = true; }
-		public void Play(bool withChildren) { playing = true; }
-		public void Stop() { playing = false; }
-		public void Stop(bool withChildren) { playing = false; }
-		public void Pause() { playing = false; }
-		public void Clear() { }
-		public void Clear(bool withChildren) { }
-		public bool IsAlive() { return playing; }
-		public bool IsAlive(bool withChildren) { return playing; }
+		public void Play() { }
+		public void Stop() { }
 	}
 
 	// the legacy particle animator: five colour keys over a particle's life
@@ -123,7 +93,6 @@ namespace UnityEngine
 	/// <summary>2D colliders: hit tests against their world bounds.</summary>
 	public partial class Collider2D : Behaviour
 	{
-		public Vector2 offset { get; set; }
 		internal virtual Vector2 LocalSize => Vector2.one;
 		public Bounds bounds
 		{
@@ -131,53 +100,36 @@ namespace UnityEngine
 			{
 				Vector3 s = transform.lossyScale;
 				Vector2 size = LocalSize;
-				return new Bounds(transform.TransformPoint(offset), new Vector3(Mathf.Abs(size.x * s.x), Mathf.Abs(size.y * s.y), 0f));
+				return new Bounds(transform.position, new Vector3(Mathf.Abs(size.x * s.x), Mathf.Abs(size.y * s.y), 0f));
 			}
 		}
-		public bool OverlapPoint(Vector2 point) { Bounds b = bounds; return point.x >= b.min.x && point.x <= b.max.x && point.y >= b.min.y && point.y <= b.max.y; }
 	}
 	public partial class BoxCollider2D : Collider2D { public Vector2 size { get; set; } = Vector2.one; internal override Vector2 LocalSize => size; }
-	public partial class CircleCollider2D : Collider2D { public float radius { get; set; } = 0.5f; internal override Vector2 LocalSize => new Vector2(radius * 2f, radius * 2f); }
+	public partial class CircleCollider2D : Collider2D { }
 
 	public partial struct RaycastHit2D
 	{
 		public Collider2D collider { get; internal set; }
 		public Transform transform => collider == null ? null : collider.transform;
-		public Vector2 point { get; internal set; }
 		public float distance { get; internal set; }
 		public static implicit operator bool(RaycastHit2D hit) { return hit.collider != null; }
 	}
 
 	public static partial class Physics2D
 	{
-		static IEnumerable<Collider2D> Colliders(int layerMask)
-		{
-			return EngineLoop.LiveObjects().Where(g => g.activeInHierarchy && ((1 << g.layer) & layerMask) != 0)
-				.SelectMany(g => g.GetComponents<Collider2D>()).Where(c => c.enabled);
-		}
-		public static Collider2D OverlapPoint(Vector2 point) { return OverlapPoint(point, -1); }
-		public static Collider2D OverlapPoint(Vector2 point, int layerMask) { return OverlapPointAll(point, layerMask).FirstOrDefault(); }
-		public static Collider2D[] OverlapPointAll(Vector2 point) { return OverlapPointAll(point, -1); }
-		public static Collider2D[] OverlapPointAll(Vector2 point, int layerMask) { return Colliders(layerMask).Where(c => c.OverlapPoint(point)).OrderBy(c => c.transform.position.z).ToArray(); }
-
-		public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction) { return Raycast(origin, direction, float.PositiveInfinity, -1); }
-		public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance) { return Raycast(origin, direction, distance, -1); }
-		public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance, int layerMask) { return RaycastAll(origin, direction, distance, layerMask).FirstOrDefault(); }
-		public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = -1)
+		public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction) { return RaycastAll(origin, direction, float.PositiveInfinity).FirstOrDefault(); }
+		public static RaycastHit2D[] LinecastAll(Vector2 start, Vector2 end) { return RaycastAll(start, end - start, Vector2.Distance(start, end)); }
+		static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction, float distance)
 		{
 			var hits = new List<RaycastHit2D>();
 			Vector2 d = direction.normalized;
-			foreach (Collider2D c in Colliders(layerMask))
+			foreach (Collider2D c in EngineLoop.LiveObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<Collider2D>()).Where(c => c.enabled))
 			{
 				float? t = Enter(c.bounds, origin, d);
-				if (t.HasValue && t.Value <= distance) hits.Add(new RaycastHit2D { collider = c, distance = t.Value, point = origin + d * t.Value });
+				if (t.HasValue && t.Value <= distance) hits.Add(new RaycastHit2D { collider = c, distance = t.Value });
 			}
 			return hits.OrderBy(h => h.distance).ToArray();
 		}
-		public static RaycastHit2D Linecast(Vector2 start, Vector2 end) { return Linecast(start, end, -1); }
-		public static RaycastHit2D Linecast(Vector2 start, Vector2 end, int layerMask) { return LinecastAll(start, end, layerMask).FirstOrDefault(); }
-		public static RaycastHit2D[] LinecastAll(Vector2 start, Vector2 end) { return LinecastAll(start, end, -1); }
-		public static RaycastHit2D[] LinecastAll(Vector2 start, Vector2 end, int layerMask) { return RaycastAll(start, end - start, Vector2.Distance(start, end), layerMask); }
 
 		// slab test of a ray against a collider's world bounds in the xy plane
 		static float? Enter(Bounds b, Vector2 o, Vector2 d)
@@ -205,31 +157,25 @@ namespace UnityEngine
 			get => mainCamera ? mainCamera : (mainCamera = EngineLoop.LiveObjects().Where(g => g.tag == "MainCamera" && g.activeInHierarchy).Select(g => g.GetComponent<Camera>()).FirstOrDefault(c => c != null));
 			internal set => mainCamera = value;
 		}
-		public bool orthographic { get; set; } = true;
-		public float orthographicSize { get; set; } = 5f;
-		public float aspect => (float)pixelWidth / pixelHeight;
-		public int pixelWidth => Screen.width;
-		public int pixelHeight => Screen.height;
-		public float depth { get; set; }
+		const float h = 5f; // the orthographic size: half the view's height in world units
 		public Vector3 ScreenToWorldPoint(Vector3 p)
 		{
-			float h = orthographicSize, w = h * aspect;
+			float w = h * Screen.width / Screen.height;
 			Vector3 c = transform.position;
-			return new Vector3(c.x + (p.x / pixelWidth * 2f - 1f) * w, c.y + (p.y / pixelHeight * 2f - 1f) * h, c.z + p.z);
+			return new Vector3(c.x + (p.x / Screen.width * 2f - 1f) * w, c.y + (p.y / Screen.height * 2f - 1f) * h, c.z + p.z);
 		}
 		public Vector3 WorldToScreenPoint(Vector3 p)
 		{
-			float h = orthographicSize, w = h * aspect;
+			float w = h * Screen.width / Screen.height;
 			Vector3 c = transform.position;
-			return new Vector3(((p.x - c.x) / w + 1f) / 2f * pixelWidth, ((p.y - c.y) / h + 1f) / 2f * pixelHeight, p.z - c.z);
+			return new Vector3(((p.x - c.x) / w + 1f) / 2f * Screen.width, ((p.y - c.y) / h + 1f) / 2f * Screen.height, p.z - c.z);
 		}
 	}
 
-	/// <summary>Mouse, buttons, axes and keys whose state a test or the Player sets; "Down" and "Up" last one frame.</summary>
+	/// <summary>Mouse and buttons whose state a test or the Player sets; "Down" and "Up" last one frame; axes rest at 0.</summary>
 	public static partial class Input
 	{
 		static readonly HashSet<string> held = new HashSet<string>(), down = new HashSet<string>(), up = new HashSet<string>();
-		static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
 		public static Vector3 mousePosition { get; set; }
 
 		/// <summary>Stand-in only: press or release a mouse button (0, 1...), or a named button.</summary>
@@ -239,16 +185,15 @@ namespace UnityEngine
 			if (!pressed && held.Remove(control)) up.Add(control);
 		}
 		public static void SetMouseButton(int button, bool pressed) { Set("mouse" + button, pressed); }
-		public static void SetAxis(string name, float value) { axes[name] = value; }
 		internal static void EndFrame() { down.Clear(); up.Clear(); }
-		internal static void Reset() { held.Clear(); down.Clear(); up.Clear(); axes.Clear(); mousePosition = Vector3.zero; }
+		internal static void Reset() { held.Clear(); down.Clear(); up.Clear(); mousePosition = Vector3.zero; }
 
 		public static bool GetMouseButton(int b) { return held.Contains("mouse" + b); }
 		public static bool GetMouseButtonDown(int b) { return down.Contains("mouse" + b); }
 		public static bool GetMouseButtonUp(int b) { return up.Contains("mouse" + b); }
 		public static bool GetButtonDown(string n) { return down.Contains(n); }
 		public static bool GetButtonUp(string n) { return up.Contains(n); }
-		public static float GetAxis(string n) { return axes.TryGetValue(n, out float v) ? v : 0f; }
+		public static float GetAxis(string n) { return 0f; }
 	}
 
 	public static partial class QualitySettings { public static int vSyncCount { get; set; } }

@@ -16,8 +16,7 @@ namespace UnityEngine
 		public static string ResourcesRoot = System.IO.Path.Combine(AppContext.BaseDirectory, "Resources");
 		internal static bool buildingAsset;
 		static readonly List<GameObject> live = new List<GameObject>();
-		static readonly List<KeyValuePair<Object, float>> pendingDestroy = new List<KeyValuePair<Object, float>>();
-		internal static readonly List<Action> endOfFrame = new List<Action>();
+		static readonly List<Object> pendingDestroy = new List<Object>();
 		internal static readonly List<Func<bool>> ticks = new List<Func<bool>>();
 
 		internal class Invocation { public string method; public float at; public float repeat; }
@@ -38,7 +37,7 @@ namespace UnityEngine
 		public static void Reset()
 		{
 			foreach (GameObject g in live.ToList()) if (!g.destroyed && g.transform.parent == null) DestroyNow(g);
-			live.Clear(); pendingDestroy.Clear(); endOfFrame.Clear(); ticks.Clear(); Log.Clear();
+			live.Clear(); pendingDestroy.Clear(); ticks.Clear(); Log.Clear();
 			Time.Reset(); Input.Reset(); Resources.Reset(); PlayerPrefs.Reload();
 			Camera.main = null;
 		}
@@ -55,13 +54,10 @@ namespace UnityEngine
 			for (; Time.fixedTime + Time.fixedDeltaTime <= Time.time + 1e-4f; Time.fixedTime += Time.fixedDeltaTime)
 				foreach (MonoBehaviour b in behaviours) if (Runs(b) && b.started) CallMessage(b, "FixedUpdate");
 			foreach (MonoBehaviour b in behaviours) if (Runs(b) && b.started) CallMessage(b, "Update");
-			foreach (MonoBehaviour b in Behaviours()) StepCoroutines(b, false);
+			foreach (MonoBehaviour b in Behaviours()) StepCoroutines(b);
 			foreach (MonoBehaviour b in Behaviours()) if (b.gameObject.activeInHierarchy) RunInvocations(b);
 			foreach (MonoBehaviour b in Behaviours()) if (Runs(b) && b.started) CallMessage(b, "LateUpdate");
-			foreach (MonoBehaviour b in Behaviours()) StepCoroutines(b, true);
 			foreach (Func<bool> tick in ticks.ToList()) if (!tick()) ticks.Remove(tick);
-			foreach (Action a in endOfFrame.ToList()) a();
-			endOfFrame.Clear();
 			FlushDestroys();
 			Input.EndFrame();
 		}
@@ -69,11 +65,10 @@ namespace UnityEngine
 		static List<MonoBehaviour> Behaviours() { return LiveObjects().SelectMany(g => g.components.OfType<MonoBehaviour>()).Where(b => !b.destroyed).ToList(); }
 		static bool Runs(MonoBehaviour b) { return !b.destroyed && b.enabled && b.gameObject.activeInHierarchy; }
 
-		static void StepCoroutines(MonoBehaviour b, bool endOfFrameOnly)
+		static void StepCoroutines(MonoBehaviour b)
 		{
 			if (b.destroyed || !b.gameObject.activeInHierarchy) return;
-			foreach (Coroutine c in b.coroutines.ToList())
-				if (c.waitsForEndOfFrame == endOfFrameOnly) c.Step();
+			foreach (Coroutine c in b.coroutines.ToList()) c.Step();
 		}
 
 		static void RunInvocations(MonoBehaviour b)
@@ -86,15 +81,14 @@ namespace UnityEngine
 			}
 		}
 
-		internal static void ScheduleDestroy(Object obj, float at) { pendingDestroy.Add(new KeyValuePair<Object, float>(obj, at)); }
+		internal static void ScheduleDestroy(Object obj) { pendingDestroy.Add(obj); }
 
 		static void FlushDestroys()
 		{
-			foreach (var p in pendingDestroy.ToList())
+			foreach (Object o in pendingDestroy.ToList())
 			{
-				if (p.Value > Time.time + 1e-4f) continue;
-				pendingDestroy.Remove(p);
-				if (p.Key) DestroyNow(p.Key);
+				pendingDestroy.Remove(o);
+				if (o) DestroyNow(o);
 			}
 		}
 
@@ -116,7 +110,7 @@ namespace UnityEngine
 		}
 
 		/// <summary>Calls a message method (any visibility) by name; one that returns IEnumerator runs as a coroutine. Exceptions are logged.</summary>
-		internal static bool CallMessage(MonoBehaviour b, string name, object value = null, bool withValue = false)
+		internal static bool CallMessage(MonoBehaviour b, string name, object value = null)
 		{
 			if (b.destroyed) return false;
 			try
@@ -159,41 +153,34 @@ namespace UnityEngine
 		}
 	}
 
-	public class YieldInstruction { }
-	public class WaitForEndOfFrame : YieldInstruction { }
-	public class WaitForSeconds : YieldInstruction { internal float seconds; public WaitForSeconds(float seconds) { this.seconds = seconds; } }
+	public class WaitForSeconds { internal float seconds; public WaitForSeconds(float seconds) { this.seconds = seconds; } }
 
 	/// <summary>A running coroutine: a stack of nested IEnumerators, stepped once a frame.</summary>
-	public sealed class Coroutine : YieldInstruction
+	public sealed class Coroutine
 	{
 		readonly MonoBehaviour owner;
 		readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
-		readonly IEnumerator first;
 		internal string methodName; // set only when started by name
-		internal bool done, waitsForEndOfFrame;
+		internal bool done;
 		float waitUntil = -1f;
 		int lastFrame = -1;
-		bool scaled = true;
 		Coroutine waitFor;
-		AsyncOperation waitOp;
 
 		internal Coroutine(MonoBehaviour owner, IEnumerator routine)
 		{
-			this.owner = owner; first = routine;
+			this.owner = owner;
 			stack.Push(routine);
 		}
-		internal bool Runs(IEnumerator e) { return first == e || stack.Contains(e); }
 		internal void Stop() { done = true; owner.coroutines.Remove(this); }
 
 		internal void Step()
 		{
-			if (done || (!waitsForEndOfFrame && lastFrame == Time.frameCount)) return;
+			if (done || lastFrame == Time.frameCount) return;
 			lastFrame = Time.frameCount;
 			if (owner.destroyed || !owner.gameObject.activeInHierarchy) { Stop(); return; }
 			if (waitFor != null && !waitFor.done) return;
-			if (waitOp != null && !waitOp.isDone) return;
-			if (waitUntil >= 0f && (scaled ? Time.time : Time.unscaledTime) + 1e-4f < waitUntil) return;
-			waitFor = null; waitOp = null; waitUntil = -1f; waitsForEndOfFrame = false;
+			if (waitUntil >= 0f && Time.time + 1e-4f < waitUntil) return;
+			waitFor = null; waitUntil = -1f;
 			while (stack.Count > 0)
 			{
 				IEnumerator top = stack.Peek();
@@ -204,9 +191,8 @@ namespace UnityEngine
 				if (!more) { stack.Pop(); continue; }
 				object y = top.Current;
 				if (y is WaitForSeconds w) { waitUntil = Time.time + w.seconds; return; }
-				if (y is WaitForEndOfFrame) { waitsForEndOfFrame = true; return; }
 				if (y is Coroutine c) { if (!c.done) { waitFor = c; return; } continue; }
-				if (y is AsyncOperation op) { if (!op.isDone) { waitOp = op; return; } continue; }
+				if (y is AsyncOperation) continue;
 				if (y is IEnumerator nested) { stack.Push(nested); continue; }
 				return;
 			}

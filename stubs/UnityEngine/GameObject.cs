@@ -30,7 +30,7 @@ namespace UnityEngine
 		}
 
 		public bool activeSelf => isActive;
-		public bool active { get => activeInHierarchy; set => SetActive(value); }
+		public bool active => activeInHierarchy;
 		public bool activeInHierarchy => isActive && !destroyed && !isAsset && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
 
 		public void SetActive(bool value)
@@ -90,23 +90,12 @@ namespace UnityEngine
 		public Component GetComponent(Type type) { return components.FirstOrDefault(c => !c.destroyed && type.IsInstanceOfType(c)); }
 		public Component GetComponent(string type) { return components.FirstOrDefault(c => !c.destroyed && c.GetType().Name == type); }
 		public T[] GetComponents<T>() { return components.Where(c => !c.destroyed && c is T).Cast<T>().ToArray(); }
-		public Component[] GetComponents(Type type) { return components.Where(c => !c.destroyed && type.IsInstanceOfType(c)).ToArray(); }
 		public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
 		public T GetComponentInChildren<T>(bool includeInactive) { return GetComponentsInChildren<T>(includeInactive).FirstOrDefault(); }
-		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive)
 		{
 			return SelfAndChildren().Where(g => includeInactive || g.activeInHierarchy).SelectMany(g => g.GetComponents<T>()).ToArray();
 		}
-		public Component GetComponentInChildren(Type type) { return SelfAndChildren().Where(g => g.activeInHierarchy).Select(g => g.GetComponent(type)).FirstOrDefault(c => c != null); }
-		public T GetComponentInParent<T>()
-		{
-			for (Transform t = transform; t != null; t = t.parent) { T c = t.gameObject.GetComponent<T>(); if (c != null) return c; }
-			return default(T);
-		}
-		public T[] GetComponentsInParent<T>() { var list = new List<T>(); for (Transform t = transform; t != null; t = t.parent) list.AddRange(t.gameObject.GetComponents<T>()); return list.ToArray(); }
-
-		public bool CompareTag(string t) { return tag == t; }
 
 		public static GameObject Find(string name)
 		{
@@ -122,18 +111,13 @@ namespace UnityEngine
 
 		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
 		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
 		public void SendMessage(string methodName, object value, SendMessageOptions options)
 		{
 			bool received = false;
 			foreach (MonoBehaviour b in components.OfType<MonoBehaviour>().ToList())
-				received |= EngineLoop.CallMessage(b, methodName, value, true);
+				received |= EngineLoop.CallMessage(b, methodName, value);
 			if (!received && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
-		}
-		public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			foreach (GameObject g in SelfAndChildren().ToList()) g.SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
 		}
 
 		internal override void OnDestroyedByEngine()
@@ -148,7 +132,7 @@ namespace UnityEngine
 		}
 
 		// Instantiate: a copy of the object with its children and components; references inside the copied hierarchy point at the copies.
-		internal static GameObject CloneHierarchy(GameObject source, Transform parent)
+		internal static GameObject CloneHierarchy(GameObject source)
 		{
 			var map = new Dictionary<Object, Object>();
 			bool wasBuilding = EngineLoop.buildingAsset;
@@ -158,7 +142,6 @@ namespace UnityEngine
 			foreach (Object o in map.Values.ToList())
 				if (o is Component c) RemapFields(c, map);
 			foreach (GameObject g in clone.SelfAndChildren()) g.isAsset = false;
-			if (parent != null) clone.transform.SetParent(parent, false);
 			foreach (GameObject g in clone.SelfAndChildren().ToList()) if (g.activeInHierarchy) g.Activated();
 			return clone;
 		}

@@ -1,27 +1,19 @@
 // Part of the plain stand-in of the Unity engine: UI, video, scene management, event systems and social platforms,
 // as property holders with the state that the game reads back.
-using System;
-using System.Collections.Generic;
 
 namespace UnityEngine.UI
 {
 	public partial class Graphic : Behaviour { public Color color { get; set; } = Color.white; public Material material { get; set; } }
-	public partial class Text : Graphic { public string text { get; set; } = ""; public Font font { get; set; } public int fontSize { get; set; } }
-	public partial class Image : Graphic
-	{
-		public Sprite sprite { get; set; }
-		public float fillAmount { get; set; } = 1f;
-		public Image.Type type { get; set; }
-		public enum Type { Simple, Sliced, Tiled, Filled }
-	}
+	public partial class Text : Graphic { public string text { get; set; } = ""; public Font font { get; set; } }
+	public partial class Image : Graphic { public float fillAmount { get; set; } = 1f; }
 	public partial class RawImage : Graphic { }
 	public partial class ScrollRect : Behaviour { public float verticalNormalizedPosition { get; set; } }
 }
 
 namespace UnityEngine.Video
 {
-	public enum VideoAudioOutputMode { None, AudioSource, Direct, APIOnly }
-	public enum VideoRenderMode { CameraFarPlane, CameraNearPlane, RenderTexture, MaterialOverride, APIOnly }
+	public enum VideoAudioOutputMode { AudioSource }
+	public enum VideoRenderMode { CameraNearPlane }
 	/// <summary>No video content is here: a video plays for one frame, then reaches its end.</summary>
 	public partial class VideoPlayer : Behaviour
 	{
@@ -49,11 +41,8 @@ namespace UnityEngine.Video
 
 namespace UnityEngine.SceneManagement
 {
-	public static partial class SceneManager
-	{
-		// no other scene is here to load
-		public static void LoadScene(string name) { Debug.Log("SceneManager.LoadScene " + name); }
-	}
+	// named by a using in src, nothing of it is used
+	public static partial class SceneManager { }
 }
 
 namespace UnityEngine.EventSystems

@@ -1,7 +1,5 @@
 // Part of the plain stand-in of the Unity engine: Object, with destroyed objects comparing equal to null.
 using System;
-using System.Collections.Generic;
-using System.Linq;
 
 namespace UnityEngine
 {
@@ -28,38 +26,23 @@ namespace UnityEngine
 		public static bool operator !=(Object a, Object b) { return !(a == b); }
 		public static implicit operator bool(Object o) { return !IsNull(o); }
 
-		public static void Destroy(Object obj) { Destroy(obj, 0f); }
-		public static void Destroy(Object obj, float t)
-		{
-			if (IsNull(obj)) return;
-			EngineLoop.ScheduleDestroy(obj, Time.time + t);
-		}
+		public static void Destroy(Object obj) { if (!IsNull(obj)) EngineLoop.ScheduleDestroy(obj); }
 		public static void DontDestroyOnLoad(Object target) { }
 
-		public static T Instantiate<T>(T original) where T : Object { return (T)Clone(original, null); }
-		public static Object Instantiate(Object original) { return Clone(original, null); }
-		public static Object Instantiate(Object original, Transform parent) { return Clone(original, parent); }
-		public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Clone(original, parent); }
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
+		public static T Instantiate<T>(T original) where T : Object { return (T)Clone(original); }
+		public static Object Instantiate(Object original) { return Clone(original); }
+		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
 		{
-			Object o = Clone(original, null);
+			T o = (T)Clone(original);
 			Transform t = o is GameObject g ? g.transform : (o as Component)?.transform;
 			if (t != null) { t.position = position; t.rotation = rotation; }
 			return o;
 		}
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Instantiate((Object)original, position, rotation); }
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent)
-		{
-			Object o = Instantiate(original, position, rotation);
-			Transform t = o is GameObject g ? g.transform : (o as Component)?.transform;
-			if (t != null) t.SetParent(parent, true);
-			return o;
-		}
 
-		static Object Clone(Object original, Transform parent)
+		static Object Clone(Object original)
 		{
 			if (IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
-			if (original is Component c) return ((GameObject)Clone(c.gameObject, parent)).GetComponent(c.GetType());
+			if (original is Component c) return ((GameObject)Clone(c.gameObject)).GetComponent(c.GetType());
 			if (!(original is GameObject go))
 			{
 				Object copy = (Object)original.MemberwiseClone();
@@ -67,24 +50,20 @@ namespace UnityEngine
 				copy.name = original.name + "(Clone)";
 				return copy;
 			}
-			GameObject clone = GameObject.CloneHierarchy(go, parent);
+			GameObject clone = GameObject.CloneHierarchy(go);
 			clone.name = go.name + "(Clone)";
 			return clone;
 		}
 
-		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
-		public static Object FindObjectOfType(Type type) { return FindObjectsOfType(type).FirstOrDefault(); }
-		public static T[] FindObjectsOfType<T>() where T : Object { return FindObjectsOfType(typeof(T)).Cast<T>().ToArray(); }
-		public static Object[] FindObjectsOfType(Type type)
+		public static Object FindObjectOfType(Type type)
 		{
-			var found = new List<Object>();
 			foreach (GameObject g in EngineLoop.LiveObjects())
 			{
 				if (!g.activeInHierarchy) continue;
-				if (type.IsInstanceOfType(g)) found.Add(g);
-				foreach (Component c in g.components) if (type.IsInstanceOfType(c) && !c.destroyed) found.Add(c);
+				if (type.IsInstanceOfType(g)) return g;
+				foreach (Component c in g.components) if (type.IsInstanceOfType(c) && !c.destroyed) return c;
 			}
-			return found.ToArray();
+			return null;
 		}
 
 		internal virtual void OnDestroyedByEngine() { destroyed = true; }

@@ -9,54 +9,41 @@ namespace UnityEngine
 	public static partial class Time
 	{
 		public static float time { get; private set; }
-		public static float unscaledTime { get; private set; }
 		public static float deltaTime { get; private set; }
-		public static float unscaledDeltaTime { get; private set; }
-		public static float timeScale { get; set; } = 1f;
 		public static int frameCount { get; private set; }
-		public static float fixedDeltaTime { get; set; } = 0.02f;
+		public static float fixedDeltaTime => 0.02f;
 		internal static float fixedTime;
-		internal static void Advance(float step)
-		{
-			frameCount++;
-			unscaledDeltaTime = step; unscaledTime += step;
-			deltaTime = step * timeScale; time += deltaTime;
-		}
-		internal static void Reset() { time = unscaledTime = deltaTime = unscaledDeltaTime = fixedTime = 0f; timeScale = 1f; frameCount = 0; }
+		internal static void Advance(float step) { frameCount++; deltaTime = step; time += step; }
+		internal static void Reset() { time = deltaTime = fixedTime = 0f; frameCount = 0; }
 	}
 
 	public static partial class Debug
 	{
 		public static void Log(object message) { EngineLoop.Write(message == null ? "Null" : message.ToString()); }
-		public static void Log(object message, Object context) { Log(message); }
 		public static void LogWarning(object message) { EngineLoop.Write("Warning: " + message); }
-		public static void LogWarning(object message, Object context) { LogWarning(message); }
 		public static void LogError(object message) { EngineLoop.Write("Error: " + message); }
 		public static void LogError(object message, Object context) { LogError(message); }
-		public static void LogException(Exception exception) { EngineLoop.LogException(exception); }
 		public static void Break() { }
 	}
 
-	public enum SystemLanguage { English, Spanish, French, German, Italian, Portuguese, Russian, Japanese, Chinese, Korean, Unknown }
-	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+	public enum SystemLanguage { English }
+	public enum NetworkReachability { NotReachable }
 
 	public static partial class Application
 	{
-		public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
+		public static SystemLanguage systemLanguage => SystemLanguage.English;
 		public static NetworkReachability internetReachability => NetworkReachability.NotReachable;
 		public static bool isPlaying => true;
 		public static string streamingAssetsPath => Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
-		public static string version => "1.0";
-		public static bool quitRequested { get; private set; }
-		public static void LoadLevel(string name) { UnityEngine.SceneManagement.SceneManager.LoadScene(name); }
-		public static void Quit() { quitRequested = true; Debug.Log("Application.Quit"); }
-		public static void OpenURL(string url) { Debug.Log("Application.OpenURL " + url); }
+		// no other scene is here to load
+		public static void LoadLevel(string name) { Debug.Log("Application.LoadLevel " + name); }
+		public static void Quit() { Debug.Log("Application.Quit"); }
 	}
 
 	public static partial class Screen
 	{
-		public static int width { get; set; } = 1280;
-		public static int height { get; set; } = 720;
+		public static int width => 1280;
+		public static int height => 720;
 	}
 
 
@@ -87,10 +74,8 @@ namespace UnityEngine
 		public static void DeleteKey(string key) { Store.Remove(key); }
 		public static void DeleteAll() { Store.Clear(); }
 		public static void SetString(string key, string value) { Store[key] = value; }
-		public static string GetString(string key) { return GetString(key, ""); }
 		public static string GetString(string key, string defaultValue) { return Store.TryGetValue(key, out string v) ? v : defaultValue; }
 		public static void SetInt(string key, int value) { Store[key] = value.ToString(System.Globalization.CultureInfo.InvariantCulture); }
-		public static int GetInt(string key) { return GetInt(key, 0); }
 		public static int GetInt(string key, int defaultValue) { return Store.TryGetValue(key, out string v) && int.TryParse(v, System.Globalization.NumberStyles.Integer, System.Globalization.CultureInfo.InvariantCulture, out int i) ? i : defaultValue; }
 		public static void SetFloat(string key, float value) { Store[key] = value.ToString("R", System.Globalization.CultureInfo.InvariantCulture); }
 		public static float GetFloat(string key) { return GetFloat(key, 0f); }
@@ -100,16 +85,10 @@ namespace UnityEngine
 	public partial class TextAsset : Object
 	{
 		public string text { get; private set; }
-		public TextAsset() : this("") { }
 		public TextAsset(string text) { this.text = text; }
 	}
 
-	public class AsyncOperation : YieldInstruction
-	{
-		public bool isDone { get; internal set; } = true;
-		public float progress => isDone ? 1f : 0f;
-		public int priority { get; set; }
-	}
+	public class AsyncOperation { public bool isDone => true; }
 	public class ResourceRequest : AsyncOperation { public Object asset { get; internal set; } }
 
 	/// <summary>Resources.Load: TextAssets from ResourcesRoot, blank placeholders for art, null for prefabs that are not here.</summary>
@@ -132,7 +111,6 @@ namespace UnityEngine
 			return o;
 		}
 		public static ResourceRequest LoadAsync(string path) { return new ResourceRequest { asset = Load(path) }; }
-		public static ResourceRequest LoadAsync<T>(string path) where T : Object { return new ResourceRequest { asset = Load(path, typeof(T)) }; }
 		public static T[] LoadAll<T>(string path) where T : Object { T one = Load<T>(path); return one == null ? new T[0] : new[] { one }; }
 		public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation(); }
 
