@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Reflection;
 using SimpleJSON;
 using UnityEngine;
 using Xunit;
@@ -160,6 +161,35 @@ public class GameLayerTests : EngineTest
 		Assert.NotNull(GameObject.Find("map_scene"));
 	}
 
+	// A drag off the shooter cancels the aim: the aura goes out, the trigger goes back and the
+	// spell stays ready for the next aim.
+	[Fact]
+	public void ADragOffTheShooterCancelsTheAim()
+	{
+		Prefab("objects/screen_collider", typeof(BoxCollider2D));
+		GameLayer layer = ArmedBattle("map01_stage01");
+		layer.shooter.AddComponent<BoxCollider2D>().size = new Vector2(4f, 4f);
+		typeof(GameLayer).GetMethod("AddInputs", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(layer, null);
+		layer.MakeNextSpellReadyWithColor(Config.SpriteColor.kRed, false);
+		InputManager.enabled = true;
+
+		Input.mousePosition = new Vector3(640f, 360f, 0f);
+		Input.SetMouseButton(0, true);
+		EngineLoop.RunFrame();
+		Input.mousePosition = new Vector3(640f, 432f, 0f);
+		EngineLoop.RunFrame();
+		Assert.True(layer.triggerAura.bActive);
+		Assert.NotEqual(0f, layer.finalAngle);
+		Input.mousePosition = new Vector3(10f, 10f, 0f);
+		EngineLoop.RunFrame();
+		Input.SetMouseButton(0, false);
+		EngineLoop.RunFrame();
+
+		Assert.False(layer.triggerAura.bActive);
+		Assert.Equal(0f, layer.finalAngle, 0.001f);
+		Assert.Equal(GameLayer.GameStatus.SpellReady, layer.gameStatus);
+	}
+
 	// The gum gives no time back, so a battle out of time ends with no continue offered.
 	[Fact]
 	public void ABattleOutOfTimeEndsWithoutTheGumContinue()
@@ -174,6 +204,51 @@ public class GameLayerTests : EngineTest
 		layer.GameOverEventDidFinish();
 		Assert.Null(layer.GetComponentInChildren<Popup>());
 		Assert.NotNull(layer.GetComponentInChildren<MessageGameOver>());
+	}
+
+	// The boss sets up only gamePlayerDataA; its UI reads the current turn's bottles and gold.
+	// The scene goes on past the UI to the ball, which it hides until the reward.
+	[Fact]
+	public void TheBossSceneSetsUpItsUIOnItsOnlyPlayer()
+	{
+		SceneChangeTo("map_scene");
+		AudioManager.Initialize();
+		Prefab("objects/screen_collider", typeof(BoxCollider2D));
+		Prefab("objects/menu_button_aura", typeof(SpriteRenderer));
+		Resources.RegisterPrefab("objects/coin_counter", () =>
+		{
+			Transform counter = new GameObject("coin_counter").transform;
+			Child(Child(counter, "coin_counter1"), "token_icon");
+			Child(counter, "coin_counter2", typeof(SpriteRenderer));
+			Child(counter, "coin_counter3");
+			counter.gameObject.AddComponent<CoinCounter>().sprites = new Sprite[10];
+			return counter.gameObject;
+		});
+		Resources.RegisterPrefab("objects/GameUI", () =>
+		{
+			Transform ui = new GameObject("GameUI").transform;
+			foreach (string name in new[] { "shop_button", "next_color", "ui_next", "mana_ui", "mana_ui1", "mana_bar_red", "mana_bar_red2" })
+				Child(ui, name);
+			Child(ui, "pause_button", typeof(MenuButton));
+			ui.gameObject.AddComponent<GameUI>().sodaBottleSpritesArray_ = new List<Transform>();
+			return ui.gameObject;
+		});
+		Resources.RegisterPrefab("layers/boss_layer", () =>
+		{
+			Transform layer = new GameObject("boss_layer").transform;
+			foreach (string name in new[] { "pokemon", "face", "WarlocSlotA", "WitchSlot" })
+				Child(layer, name);
+			return layer.gameObject.AddComponent<BossLayer>().gameObject;
+		});
+		PlayerData.GetThis().currentCityBoss = "boss01";
+
+		SceneManager.GetThis().ChangeLayer("RunBossScene");
+		EngineLoop.RunFrames(100);
+
+		BossLayer boss = GameObject.Find("Layer").GetComponent<BossLayer>();
+		Assert.Same(boss.gamePlayerDataA, boss.currentGamePlayerData);
+		Assert.Same(boss.gameUIA, boss.gamePlayerDataA.gameUI);
+		Assert.False(boss.transform.Find("pokemon").gameObject.activeSelf);
 	}
 
 	[Fact]
