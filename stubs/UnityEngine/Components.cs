@@ -157,7 +157,7 @@ namespace UnityEngine
 			get => mainCamera ? mainCamera : (mainCamera = EngineLoop.LiveObjects().Where(g => g.tag == "MainCamera" && g.activeInHierarchy).Select(g => g.GetComponent<Camera>()).FirstOrDefault(c => c != null));
 			internal set => mainCamera = value;
 		}
-		const float h = 5f; // the orthographic size: half the view's height in world units
+		const float h = 540f; // the orthographic size: half the game's 1920 × 1080 view in world units
 		public Vector3 ScreenToWorldPoint(Vector3 p)
 		{
 			float w = h * Screen.width / Screen.height;

@@ -168,7 +168,7 @@ public class GameLayerTests : EngineTest
 	{
 		Prefab("objects/screen_collider", typeof(BoxCollider2D));
 		GameLayer layer = ArmedBattle("map01_stage01");
-		layer.shooter.AddComponent<BoxCollider2D>().size = new Vector2(4f, 4f);
+		layer.shooter.AddComponent<BoxCollider2D>().size = new Vector2(200f, 800f);
 		typeof(GameLayer).GetMethod("AddInputs", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(layer, null);
 		layer.MakeNextSpellReadyWithColor(Config.SpriteColor.kRed, false);
 		InputManager.enabled = true;
@@ -179,7 +179,7 @@ public class GameLayerTests : EngineTest
 		Input.mousePosition = new Vector3(640f, 432f, 0f);
 		EngineLoop.RunFrame();
 		Assert.True(layer.triggerAura.bActive);
-		Assert.NotEqual(0f, layer.finalAngle);
+		Assert.Equal(-16.2f, layer.finalAngle, 0.001f);
 		Input.mousePosition = new Vector3(10f, 10f, 0f);
 		EngineLoop.RunFrame();
 		Input.SetMouseButton(0, false);
