@@ -68,6 +68,16 @@ public class AudioManager : MonoBehaviour {
 		return 0;
 	}
 
+	static float CategoryVolume(string _cat)
+	{
+		AudioCategory cat;
+		if (_instance.categories_dict.TryGetValue(_cat, out cat))
+		{
+			return cat.volume;
+		}
+		return new AudioCategory().volume;
+	}
+
 	/// <summary>
 	/// An unknown category is created with the given volume. Only "Music" also updates the music
 	/// that is already playing.
@@ -173,7 +183,7 @@ public class AudioManager : MonoBehaviour {
 			return null;
 		}
 
-		float vL = 1*_instance.categories_dict[category].volume;
+		float vL = 1*CategoryVolume(category);
 		
 		GameObject sound = null;
 		AudioSource source = null;
@@ -412,7 +422,7 @@ public class AudioManager : MonoBehaviour {
 			source.playOnAwake = false;
 			source.clip = _music;
 			source.loop = true;
-			source.volume = 1*_instance.categories_dict[_category].volume;
+			source.volume = 1*CategoryVolume(_category);
 			source.pitch = 1;
 			_instance.current_music.transform.parent = Camera.main.transform;
 			_instance.current_music.transform.localPosition = Vector3.zero;
@@ -422,7 +432,7 @@ public class AudioManager : MonoBehaviour {
 		{
 			_instance.current_music.GetComponent<AudioSource>().Stop ();
 			_instance.current_music.GetComponent<AudioSource>().clip = _music;
-			_instance.current_music.GetComponent<AudioSource>().volume = 1*_instance.categories_dict[_category].volume;
+			_instance.current_music.GetComponent<AudioSource>().volume = 1*CategoryVolume(_category);
 			_instance.current_music.GetComponent<AudioSource>().Play ();
 		}
 	}
