@@ -50,6 +50,7 @@ public class Balloon : MenuButton{
 		
 		balloonText.SetBackground(selected);
 		balloonText.SetColor(Color.black);
+		balloonText.SetText(text);
 		balloonText.SetPosition(typeInit);
 		
 		return balloonText;
