@@ -1247,9 +1247,9 @@ public class BossLayer : GameLayer
     void UnlockMessage(string spriteName, string labelText)
     {
         HideAllUI();
-        GameObject message = Resources.Load("messages/sprite_message") as GameObject;
+        GameObject message = Instantiate(Resources.Load("messages/sprite_message")) as GameObject;
         message.transform.parent = transform;
-        message.GetComponent<SpriteRenderer>().sprite = (Resources.Load("path" + bossDictionary.GetKey<string>("spriteName"), typeof (Sprite)) as Sprite);
+        message.GetComponent<SpriteRenderer>().sprite = (Resources.Load("path" + spriteName, typeof (Sprite)) as Sprite);
         AudioManager.PlaySound(SFX_map_city_unlock, false, "SFX");
         StartCoroutine(TintTo.GetThis().Run(message.transform, 0.06f, Color.white));
         StartCoroutine(TintTo.GetThis().Run(message.transform, 0f, new Color(0.63f, 0.325f, 0.141f, 1f)));
@@ -1493,7 +1493,7 @@ public class BossLayer : GameLayer
         yield return new WaitForSeconds(0.26666668f);
         DoRayAnimation(3);
         yield return new WaitForSeconds(0.8f);
-        // The circle starts a looped aura sound. EndBossEntryEffects stops all looped sounds,
+        // The circle starts a looped aura sound. EndBossEntryEffects stops that looped sound,
         // which ends it.
         ShowBossCircle();
         DoRayAnimation(2);
@@ -1524,7 +1524,7 @@ public class BossLayer : GameLayer
     IEnumerator EndBossEntryEffects()
     {
         transform.Find("boss_circle").GetComponent<Animator>().Play("boss_circle_fade_out");
-        AudioManager.StopAllLoopedSound();
+        AudioManager.StopLoopedSound(SFX_pokeball_aura);
         StartCoroutine(BossExplosionAnimation());
         AudioManager.PlaySound(SFX_thunder, false, "SFX");
         yield return new WaitForSeconds(2f);
