@@ -725,8 +725,8 @@ public class CandyLayer : MonoBehaviour {
 	
 	/// <summary>
 	/// Writes colours, gum and undo to player data. The colour loop and the two fields are written
-	/// again after SaveDataForMultiplayer, so single player writes them twice. MultiB saves colours
-	/// too, even though it loaded the opponent's stock.
+	/// again after SaveDataForMultiplayer, so single player writes them twice. MultiB saves nothing,
+	/// since it loaded the opponent's stock.
 	/// </summary>
 	public void SaveCandyData () {
 		
@@ -736,12 +736,16 @@ public class CandyLayer : MonoBehaviour {
 			SaveDataForMultiplayer(true);
 		}
 		
-		for (int i = 0; i < (int)Config.GetThis().kLastValidColor+1; i++) {
-			PlayerData.GetThis().SetCandies(candyCount_[i], (Config.SpriteColor)i);
+		if (multiplayerType_ != GameUI.MultiplayerType.MultiB) {
+			for (int i = 0; i < (int)Config.GetThis().kLastValidColor+1; i++) {
+				PlayerData.GetThis().SetCandies(candyCount_[i], (Config.SpriteColor)i);
+			}
 		}
 		
-		PlayerData.GetThis().chewingGum = chewingGum;
-		PlayerData.GetThis().undoItem = undoItem;
+		if (multiplayerType_ == GameUI.MultiplayerType.Single) {
+			PlayerData.GetThis().chewingGum = chewingGum;
+			PlayerData.GetThis().undoItem = undoItem;
+		}
 		
 	}
 	
