@@ -245,6 +245,7 @@ public class Card : MenuButton
         upSpriteFrame = transform.Find("button/image");
         activeBorder = transform.Find("button/border_open_card");
         correctTick = transform.Find("button/correct_tick");
+        correctTick.gameObject.SetActive(false);
 
         // The colorblind marker sits in the corner and starts hidden. It is shown only while the
         // card is face up.
@@ -408,7 +409,7 @@ public class Card : MenuButton
         yield return StartCoroutine(ScaleTo.GetThis().Run(transform, pairsScaleDuration, 1.0f));
 
         correctTick.gameObject.SetActive(true);
-        yield return StartCoroutine(FadeTo.GetThis().Run(transform.Find("correct_tick"), pairsCardTickDuration, 1.0f));
+        yield return StartCoroutine(FadeTo.GetThis().Run(correctTick, pairsCardTickDuration, 1.0f));
     }
 
     /// <summary>
