@@ -127,9 +127,10 @@ public class CreditsLayer : MonoBehaviour
                 return;
             }
         }
-        else
+        else if (skippingCredits)
         {
-            // Release calls FinishCredits whether or not a press was seen first.
+            // Release calls FinishCredits only after an armed press, and disarms it.
+            skippingCredits = false;
             FinishCredits();
         }
     }
