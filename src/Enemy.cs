@@ -912,8 +912,8 @@ public class Enemy : MonoBehaviour
 		meteorite.transform.parent = transform.parent;
 		meteorite.transform.localPosition = new Vector3(-150, 550, -205);
 
-		// This checks this enemy's children, but the tail is attached to the meteorite.
-		if (transform.Find("meteorite_tail") == null) {
+		// The tail stays attached to the pooled meteorite, so it is only added once.
+		if (meteorite.transform.Find("meteorite_tail") == null) {
 			GameObject m_tail = CacheManager.GetThis().GetFromCache("meteorite_tail", "particles");
 			m_tail.transform.parent = meteorite.transform;
 			m_tail.transform.localPosition = new Vector3(75, 75, 1);
