@@ -438,10 +438,9 @@ public class EnemyGrid : MonoBehaviour
 						outerNeighbourGridPoints.Remove (gridPoint);
 						List<GridPoint> aroundGridPoints = neighbourGridPointsAtColumn (gridPoint.column, gridPoint.row);
 						foreach (GridPoint aroundGridPoint in aroundGridPoints) {
-								// Contains compares GridPoint by reference, so a cell reached
-								// twice can be added twice; callers see duplicate enemies when the
-								// range is at least 2.
-								if (!innerNeighbourGridPoints.Contains (aroundGridPoint)) {
+								// Cells are compared by column and row, so a cell reached twice is
+								// added only once.
+								if (!innerNeighbourGridPoints.Exists (p => p.column == aroundGridPoint.column && p.row == aroundGridPoint.row)) {
 										innerNeighbourGridPoints.Add (aroundGridPoint);
 								}
 						}
@@ -904,9 +903,9 @@ public class EnemyGrid : MonoBehaviour
 								}
 						}
 				}
-				// If nothing was found, this calls centerMostEnemy, which calls back here with a
-				// null warlock.
-				Enemy fallBackEnemy = centerMostEnemy ();
+				// If nothing was found for a warlock, this calls centerMostEnemy, which calls back
+				// here with a null warlock.
+				Enemy fallBackEnemy = (warlock != null) ? centerMostEnemy () : null;
 				if (fallBackEnemy != null) {
 						return fallBackEnemy;
 				} 
