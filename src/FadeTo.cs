@@ -80,7 +80,7 @@ public class FadeTo : MonoBehaviour {
             yield return null;
 			accum_time += Time.deltaTime;
 		}
-        if (obj != null) {
+        if (obj != null && (accum_time >= time || elements.Contains(element))) {
 			obj.color = new Color(base_color.r, base_color.g, base_color.b, final_alfa);
         }
 
@@ -105,7 +105,7 @@ public class FadeTo : MonoBehaviour {
 			yield return null;
 			accum_time += Time.deltaTime;
 		}
-		if (obj != null) {
+		if (obj != null && (accum_time >= time || elements.Contains(element))) {
 			obj.color = new Color(base_color.r, base_color.g, base_color.b, final_alfa);
 		}
 
