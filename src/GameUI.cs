@@ -282,15 +282,20 @@ public class GameUI : MonoBehaviour
 		// the plain sprite.
 		if (PlayerData.GetThis().colorBlindActivated && spell_color <= Config.GetThis().kLastValidColor)
 		{
-			// One overlay object is made and reused; it stays parented to the first transform
-			// passed in, while later calls only swap its sprite.
-			if (colorblind == null)
+			// Each transform gets its own overlay child, made once and reused; later calls only
+			// swap its sprite.
+			Transform overlay = destiny.Find("colorblind");
+			if (overlay == null)
 			{
 				GameObject gameObject = new GameObject();
 				gameObject.name = "colorblind";
 				gameObject.transform.parent = destiny;
 				gameObject.transform.localPosition = new Vector3(0f, 0f, -1f);
 				colorblind = gameObject.AddComponent<SpriteRenderer>();
+			}
+			else
+			{
+				colorblind = overlay.GetComponent<SpriteRenderer>();
 			}
 			colorblind.sprite = colors_blind[(int)spell_color];
 		}
@@ -447,6 +452,7 @@ public class GameUI : MonoBehaviour
 		else
 		{
 			// 0.6275 matches the dimmed shop alpha, not full opacity.
+			pauseButton.gameObject.SetActive(true);
 			StartCoroutine(FadeTo.GetThis().Run(pauseButton, 0.2f, 0.6275f));
 			StartCoroutine(FadeTo.GetThis().Run(manaUI_, 0.2f, 0.6275f));
 			StartCoroutine(FadeTo.GetThis().Run(base.transform.Find("next_color"), 0.2f, 0.6275f));
