@@ -430,7 +430,8 @@ public class InputManager : MonoBehaviour {
 					{
 						listeners[i].button[j].buttonCallBack(true);
 					}
-					if(Input.GetButtonUp(GetType(listeners[i].button[j].type)))
+					if(i < listeners.Count && j < listeners[i].button.Count
+						&& Input.GetButtonUp(GetType(listeners[i].button[j].type)))
 					{
 						listeners[i].button[j].buttonCallBack(false);
 					}
@@ -633,9 +634,11 @@ public class InputManager : MonoBehaviour {
 							}
 							else // No listener for this control
 							{
-								if(Check(input.last_listener_activated) && input.last_listener_activated.touch.menuButtonCallback!=null)
+								if(Check(input.last_listener_activated) && input.last_listener_activated.touch.menuButtonCallback!=null
+									&& input.last_listener_activated.obj != hit.collider.gameObject)
 								{
 									input.last_listener_activated.touch.menuButtonCallback(InputManager.Type.Cancel);
+									input.last_listener_activated = null;
 								}
 							}
 						}
