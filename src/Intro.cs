@@ -333,6 +333,7 @@ public class Intro : MonoBehaviour {
 				break;
 			}
 			case 18: {
+				this.waitingForTouch = false;
 				this.HideWitchBalloon();
 
 				yield return StartCoroutine(Utils.GetThis().WaitForSeconds(this.introTimeAfterWarlockDissapear));
