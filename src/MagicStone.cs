@@ -33,7 +33,7 @@ public class MagicStone : MonoBehaviour
 			particles.localPosition = new Vector3(0, 0, 1);
 		}
 		// The lookup is repeated so that an existing child is picked up too.
-		particles = transform.Find(particleFile);
+		particles = string.IsNullOrEmpty(particleFile) ? null : transform.Find(particleFile);
 		
 		if(glowIn)
 		{
