@@ -142,6 +142,8 @@ public class MapLayer : MonoBehaviour
     private City cityBeingUnlocked;
     public City currentCity;
 
+    private bool currentCityWasCleared = false;
+
     private GameObject shopOnCurrentCity;
 
     private Transform map_tiles;
@@ -774,7 +776,7 @@ public class MapLayer : MonoBehaviour
 
         if (currentCity.type != City.Type.Pairs)
         {
-            if (currentCity.status != City.Status.Cleared)
+            if (!currentCityWasCleared)
             {
                 PlayerData.GetThis().lastClearedCity = currentCity.name;
             }
@@ -991,6 +993,7 @@ public class MapLayer : MonoBehaviour
             }
         }
 
+        currentCityWasCleared = currentCity.status == City.Status.Cleared;
         currentCity.Clear();
         UnlockNeighbours(currentCity);
     }
