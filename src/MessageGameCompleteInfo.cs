@@ -132,7 +132,7 @@ public class MessageGameCompleteInfo : MonoBehaviour
 		// and then the fraction. Times of 6000 s or more give three-digit minutes.
 		int minutes = (int)(time / 60f);
 		float seconds = time - ((int)(time / 60f)) * 60;
-		TextUtilities.SetText( content[3] as Transform, minutes.ToString("00") + ":" + ((int)seconds).ToString("00") + "." + (seconds - ((int)seconds)).ToString("00"));
+		TextUtilities.SetText( content[3] as Transform, minutes.ToString("00") + ":" + ((int)seconds).ToString("00") + "." + ((int)((seconds - ((int)seconds)) * 100f)).ToString("00"));
 		
 		foreach(Transform titleObj in titles)
 			TextUtilities.SetColor( titleObj, textColor );
