@@ -17,7 +17,7 @@ public class MessageGameCompleteMedals : MonoBehaviour
 	
 	private string ParseString(int minutes, float seconds)
 	{
-		// The fractional part is a float below 1, so the last field is its "00" format.
-		return minutes.ToString("00") + ":" + ((int)seconds).ToString("00") + "." + (seconds - ((int)seconds)).ToString("00");
+		// The fractional part is a float below 1, so the last field is it in hundredths, "00" format.
+		return minutes.ToString("00") + ":" + ((int)seconds).ToString("00") + "." + ((int)((seconds - ((int)seconds)) * 100f)).ToString("00");
 	}
 }
