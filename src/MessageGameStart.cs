@@ -131,8 +131,8 @@ public class MessageGameStart : MonoBehaviour
 			magicCircle.localPosition = new Vector3(283f, 0f, -2f);
 			yield return StartCoroutine(FadeTo.GetThis().Run(magicCircle, 1.7f, 0.88f ));
             
-			// In multiplayer canFinish is never set to true, so FinishGameStartAndDestroy waits
-			// forever.
+			// In multiplayer canFinish is never set to true, so FinishGameStartAndDestroy does not
+			// wait on it.
 			canFinish = true;
 		}
 	}
@@ -154,7 +154,7 @@ public class MessageGameStart : MonoBehaviour
 	private IEnumerator FinishGameStartAndDestroy()
 	{
 		// Waits until the aura fade has finished, so the exit never cuts the fade-in short.
-		while(!canFinish)
+		while(!canFinish && !isMultiplayer)
 			yield return null;
 
 		if(!isMultiplayer)
