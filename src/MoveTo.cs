@@ -88,12 +88,12 @@ public static IEnumerator Run(Transform obj, float time, Transform final_element
 
 	Vector3 init_pos = obj.localPosition;
 
-	Vector3 final_position= final_element_position.position ;
+	Vector3 final_position= obj.parent != null ? obj.parent.InverseTransformPoint(final_element_position.position) : final_element_position.position ;
 
 	while (accum_time<time && elements.Contains (obj) ){
 
 		// The target is read again every frame, so the object follows it while it moves.
-		final_position = final_element_position.position ;
+		final_position = (obj != null && obj.parent != null) ? obj.parent.InverseTransformPoint(final_element_position.position) : final_element_position.position ;
 
 		float percent = 0;
 		switch(movement ){
@@ -136,7 +136,7 @@ static float Lineal(float step){
 
 static float EaseIn(float step){
 
-	return Mathf.Pow(2.0f*Mathf.Sin( (Mathf.PI/4)*step ), 2.0f );
+	return Mathf.Pow(Mathf.Sqrt(2.0f)*Mathf.Sin( (Mathf.PI/4)*step ), 2.0f );
 }
 
 static float EaseOut(float step){
