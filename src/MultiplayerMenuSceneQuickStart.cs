@@ -1,9 +1,12 @@
 public class MultiplayerMenuSceneQuickStart: MultiplayerMenuScene{
 	
 	/// <summary>
-	/// Opens the waiting screen straight away when the object is constructed.
+	/// Opens the waiting screen straight away when the component starts.
 	/// </summary>
 	public MultiplayerMenuSceneQuickStart(){
+	}
+
+	void Start(){
 		StartHordeDirect();
 	}
 }
