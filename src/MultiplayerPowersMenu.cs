@@ -281,6 +281,8 @@ public class MultiplayerPowersMenu : MultiplayerMenu {
 			return;
 		//Initialice busy state.
 		scene_.busy = true;
+		// Pending slide-in, fade and floating coroutines end here so none of them shows a button again.
+		StopAllCoroutines();
 		AudioManager.PlaySound(SFX_warlock_move,false,"SFX");
 		//Init the transiciton to make the buttons disappear.
 		menuStatus_ = MultiplayerMenuScene.MenuStatus.Transition;
