@@ -287,6 +287,8 @@ public class MultiplayerShopCategoryMenu : MultiplayerMenu
 		}
 		
 		TouchAura.AuraNOSFX(rightArrow_.transform.position);
+		leftArrow_.Disable(false);
+		rightArrow_.Disable(false);
 		AudioManager.PlaySound(SFX_menu_click);
 		
 		selectedItem_++;
@@ -312,7 +314,7 @@ public class MultiplayerShopCategoryMenu : MultiplayerMenu
 			StartCoroutine(HideToRight(itemsArray_[selectedItem_ + 2], 0.3f));
 		}
 		
-		// Buttons are not disabled here. The Open status and MenuTransitionEnded refresh the
+		// The arrows are disabled above. MenuTransitionEnded re-enables them and refreshes the
 		// arrows and labels after 0.3 s.
 		StartCoroutine(MenuTransitionEnded(0.3f));
 	}
@@ -339,6 +341,8 @@ public class MultiplayerShopCategoryMenu : MultiplayerMenu
 		}
 		
 		TouchAura.AuraNOSFX(leftArrow_.transform.position);
+		leftArrow_.Disable(false);
+		rightArrow_.Disable(false);
 		AudioManager.PlaySound(SFX_menu_click);
 		
 		selectedItem_--;
@@ -606,9 +610,8 @@ public class MultiplayerShopCategoryMenu : MultiplayerMenu
 	
 	IEnumerator RemoveItem(Transform item)
 	{
-		// This fades the whole menu transform, not just the bought item, and then rebuilds the
-		// layout.
-		yield return StartCoroutine(FadeTo.GetThis().Run(transform, 0.3f, 0f));
+		// This fades only the bought item, and then rebuilds the layout.
+		yield return StartCoroutine(FadeTo.GetThis().Run(item, 0.3f, 0f));
 		UpdateItemsDisplay();
 		CacheManager.GetThis().ReturnToCache(item.gameObject);
 	}
