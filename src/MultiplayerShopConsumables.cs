@@ -223,7 +223,7 @@ public class MultiplayerShopConsumables : MultiplayerMenu {
 				maxed = PlayerData.GetThis().MultiplayerBombsBMaxed();
 				break;
 			case "BagCandy":
-				maxed = gl.CandyMenu().CandiesMaxedForAnyColor();
+				maxed = PlayerData.GetThis().CandiesMaxedForAnyColor();
 				break;
 			default:
 				Config.SpriteColor color = ShopLayer.CandyColorForItemKey(card.name);
@@ -336,8 +336,7 @@ public class MultiplayerShopConsumables : MultiplayerMenu {
 	public void ProcessItem(string itemKey,int price) {
 		
 		// This is null when the current layer is not a MultiplayerGameLayer; every use of gl is
-		// guarded by isInGame_, except the bag-candy stock check in TryBuyItem, which calls
-		// GameLayer directly.
+		// guarded by isInGame_.
 		MultiplayerGameLayer gl = GameLayer.GetThis() as MultiplayerGameLayer;
 		
 		switch (itemKey) {
