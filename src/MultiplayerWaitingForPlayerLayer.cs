@@ -98,9 +98,8 @@ public class MultiplayerWaitingForPlayerLayer : MonoBehaviour
 		TextUtilities.SetText(transform.Find("title"), "multiplayer_waiting", true);
 				
 		cancelButton_ = transform.Find("cancel").GetComponent<MenuButton>();
-		// Unlike the next-horde init, this passes the raw key "multiplayer_cancel" as the label
-		// instead of a looked-up string.
-		cancelButton_.Init(gameObject,"Close","multiplayer_cancel");
+		// Like the next-horde init, this passes the looked-up "multiplayer_cancel" string as the label.
+		cancelButton_.Init(gameObject,"Close", StringResources.GetThis().GetString("multiplayer_cancel",string.Empty));
 				
 		if(!PlayerData.GetThis().acceptingInvite) {
 		}
