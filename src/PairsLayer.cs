@@ -465,6 +465,7 @@ public class PairsLayer : ManuelLayer
 	
 	private void UpdateMultiplier(int multiplier) {
 		multiplierSprite.gameObject.SetActive(true);
+		this.multiplier = multiplier;
 		// Any value other than 2 or 4 leaves spriteFrame null, and ScaleUpMultiplier then replays
 		// the pop-in without changing the sprite.
 		Sprite spriteFrame = null;
@@ -662,8 +663,8 @@ public class PairsLayer : ManuelLayer
 		// item name for ShopLayer.
 		for (int it = 0; it < multiplier; it++) {
 			foreach (DictionaryEntry itemEntry in obtainedItems) {
-				// The multiplier variable is never changed by UpdateMultiplier, so it stays at
-				// pairsInitialMultiplier throughout this method.
+				// The multiplier variable is set by UpdateMultiplier when an x2 or x4 pair is
+				// matched, and stays at pairsInitialMultiplier otherwise.
 				quantity = (itemEntry.Value as Hashtable).GetInt("Quantity");
 				for (int jt = 0; jt < quantity; jt++) {
 					ShopLayer.ProcessItem((string)itemEntry.Key + "00", true);
