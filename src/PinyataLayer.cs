@@ -357,12 +357,13 @@ public class PinyataLayer : ManuelLayer
 			} else {
 				// When every uncommon treasure is already owned, the treasure group is removed and
 				// the remaining uncommon groups are rescaled to sum to 1, then one of them is
-				// rolled instead. This branch does not decrement numberOfItems, so the weighted
-				// loop still draws five more.
+				// rolled instead. This roll takes the treasure's slot, so the weighted loop draws
+				// four more.
 				Hashtable uncommonGroupsDictionary = (groups["Uncommon"] as Hashtable)["Groups"] as Hashtable;
 				uncommonGroupsDictionary.Remove("Ingredients");
 				NormalizeGroupsDictionary(uncommonGroupsDictionary);
 				Roll(uncommonGroupsDictionary, itemNameArray);
+				numberOfItems--;
 			}
 		}
 
