@@ -16,9 +16,9 @@ public class PopupItem : MonoBehaviour {
 		PopupItem popupItem = LayerWithShopItem(item);
 		popupItem.transform.parent = node.transform;
 		popupItem.transform.localPosition = Vector3.back;
-		// Z is taken from the popup's own highest child so its content draws in front of its
-		// background.
-		PositionUtilities.SetZ(popupItem.transform, PositionUtilities.ZOrderOfHighestChildren(popupItem.transform), true);
+		// Z is taken from the node's highest child so the popup draws in front of the node's
+		// content.
+		PositionUtilities.SetZ(popupItem.transform, PositionUtilities.ZOrderOfHighestChildren(node.transform), true);
 		popupItem.StartCoroutine(popupItem.ShowWhithDelay(delay, fadeDuration));
 		return popupItem;
 	}
@@ -27,7 +27,7 @@ public class PopupItem : MonoBehaviour {
 		PopupItem popupItem = LayerWithFrameName(frame, upperTextString, description);
 		popupItem.transform.parent = node.transform;
 		popupItem.transform.localPosition = Vector3.back;
-		PositionUtilities.SetZ(popupItem.transform, PositionUtilities.ZOrderOfHighestChildren(popupItem.transform), true);
+		PositionUtilities.SetZ(popupItem.transform, PositionUtilities.ZOrderOfHighestChildren(node.transform), true);
 		popupItem.StartCoroutine(popupItem.ShowWhithDelay(0.0f, 0.1f));
 		return popupItem;
 	}
@@ -40,7 +40,7 @@ public class PopupItem : MonoBehaviour {
 		PopupItem popupItem = LayerWithFrameName(frame, upperTextString, description, node, isLevelUp);
 		popupItem.transform.parent = node.transform;
 		popupItem.transform.localPosition = Vector3.back;
-		PositionUtilities.SetZ(popupItem.transform, PositionUtilities.ZOrderOfHighestChildren(popupItem.transform), true);
+		PositionUtilities.SetZ(popupItem.transform, PositionUtilities.ZOrderOfHighestChildren(node.transform), true);
 		popupItem.StartCoroutine(popupItem.ShowWhithDelay(0.0f, 0.1f));
 		return popupItem;
 	}
