@@ -570,9 +570,9 @@ public class SceneManager : MonoBehaviour
 			yield return null;
 		
 		QualitySettings.vSyncCount = 0;
-		// The percentage is divided as an int before multiplying, so 80 gives 80/100 = 0 and every
-		// player passes; only 100 or more gives a real threshold.
-		if(PlayerData.GetThis().ObtainedStars() >= PlayerData.GetThis().TotalStars()*(Config.GetThis().IntWithDictionary("Quantities", "StarsPercNeededForManoloTalk")/100))
+		// The total is multiplied by the percentage before dividing by 100, so the threshold is a
+		// share of the total stars.
+		if(PlayerData.GetThis().ObtainedStars() >= PlayerData.GetThis().TotalStars()*Config.GetThis().IntWithDictionary("Quantities", "StarsPercNeededForManoloTalk")/100)
 		{
 			// Starts a fresh change; cleaning is false by now, so it is not dropped.
 			ChangeLayer("RunBossScene");
