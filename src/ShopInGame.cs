@@ -221,7 +221,7 @@ public class ShopInGame : MonoBehaviour {
 
 			DisableCard(card);
 		} 
-		else if (card.price <= PlayerData.GetThis().gold) 
+		else if (card.price <= GameLayer.GetThis().currentTurnGamePlayerData_.gold) 
 		{
 			buyingCard = card;
 			ShowBuyPopup();
