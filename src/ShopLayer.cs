@@ -449,7 +449,7 @@ public class ShopLayer : MonoBehaviour {
 		int tabsCount = itemArray.Count;
 		
 		if (tabsCount > 0) {
-			if (selectedTab == null) {
+			if (selectedTab == null || tabs.IndexOf(selectedTab) >= tabsCount) {
 				tab = tabs[0];
 			} else {
 				tab = selectedTab;
