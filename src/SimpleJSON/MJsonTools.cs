@@ -28,7 +28,7 @@ namespace SimpleJSON
 		public static int GetInt(this Hashtable obj, string key0,string key1,int def = 0) {
 			if (obj==null||(!obj.ContainsKey(key0)))
 				return def;
-			return obj.GetKey<Hashtable> (key0).GetInt(key1);
+			return obj.GetKey<Hashtable> (key0).GetInt(key1, def);
 		}
 		public static int GetInt(this Hashtable obj, string key, int def = 0) {
 			if (obj==null||(!obj.ContainsKey(key)))
@@ -40,7 +40,7 @@ namespace SimpleJSON
 		public static float GetFloat(this Hashtable obj, string key0,string key1,float def = 0) {
 			if (obj==null||(!obj.ContainsKey(key0)))
 				return def;
-			return obj.GetKey<Hashtable> (key0).GetFloat(key1);
+			return obj.GetKey<Hashtable> (key0).GetFloat(key1, def);
 		}
 		public static float GetFloat(this Hashtable obj, string key, float def = 0) {
 			if (obj==null||(!obj.ContainsKey(key)))
@@ -51,7 +51,7 @@ namespace SimpleJSON
 		public static bool GetBool(this Hashtable obj, string key0, string key1, bool def = false) {
 			if (obj==null||(!obj.ContainsKey(key0)))
 				return def;
-			return obj.GetKey<Hashtable> (key0).GetBool(key1);
+			return obj.GetKey<Hashtable> (key0).GetBool(key1, def);
 		}
 		public static bool GetBool(this Hashtable obj, string key, bool def = false) {
 			if (obj==null||(!obj.ContainsKey(key)))
