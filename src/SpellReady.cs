@@ -35,7 +35,8 @@ public class SpellReady : MonoBehaviour
         // The particles sit at z 81 locally so they draw behind the spell.
         particles.transform.localPosition = new Vector3(0, 0, 81f);
         particles.Stop();
-        colorblind = null;
+        Transform existingLabel = transform.Find("colorblind");
+        colorblind = existingLabel != null ? existingLabel.GetComponent<SpriteRenderer>() : null;
     }
 
     // Public Methods
