@@ -101,10 +101,15 @@ public class SteamSaveGameManager : SaveGameManager {
     
     void OnFileReadAsyncCompleted(RemoteStorageFileReadAsyncComplete_t param, bool IOFailure){
         // We have to explicitly ask to load the data, as it's not guaranteed that the data will be ready as soon as we call FileReadAsync() 
+        if(IOFailure || param.m_eResult != EResult.k_EResultOK){
+            return;
+        }
         int fileSize = SteamRemoteStorage.GetFileSize(SteamSaveGameManager.steamCloudFilename);
         byte[] buffer = new byte[fileSize];
     
-        SteamRemoteStorage.FileReadAsyncComplete(param.m_hFileReadAsync, buffer, (uint) fileSize);
+        if(!SteamRemoteStorage.FileReadAsyncComplete(param.m_hFileReadAsync, buffer, (uint) fileSize)){
+            return;
+        }
     
         MemoryStream stream = new MemoryStream();
         BinaryFormatter ser = new BinaryFormatter();
@@ -112,7 +117,11 @@ public class SteamSaveGameManager : SaveGameManager {
         stream.Write(buffer, 0, buffer.Length);
         stream.Position = 0;
     
-        savedPrefs = ser.Deserialize(stream) as Dictionary<string, byte[]>;
+        Dictionary<string, byte[]> loadedPrefs = ser.Deserialize(stream) as Dictionary<string, byte[]>;
+        if(loadedPrefs == null){
+            return;
+        }
+        savedPrefs = loadedPrefs;
         fullyLoaded = true;
         PlayerData.GetThis().LoadSharedPlayerData(GetString("playerData01", string.Empty));
     }
