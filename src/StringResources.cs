@@ -94,8 +94,8 @@ public class StringResources
         
         foreach(string key in keys)
         {
-            // A value holding '=' is cut at that sign, because only pair[1] is read.
-            string[] pair = key.Split('=');
+            // Only the first '=' splits the line, so a value may itself hold '='.
+            string[] pair = key.Split(new char[] { '=' }, 2);
             
 			if (pair[0].IndexOf("\"") >= 0)
 			{
