@@ -421,11 +421,11 @@ public class TreasureLayer : MonoBehaviour
 			TreasurePickedScroll picked = TreasurePickedScroll.Init(new Vector3(treasure.transform.position.x, treasure.transform.position.y, treasure.transform.position.z - 2), coinValue, 1.0f);
 			picked.transform.parent = transform;
 			
-			// When a player B exists, B gets a tracked coin of the same value, and this treasure
+			// When a player B exists, B gets an untracked coin of the same value, and this treasure
 			// is also picked for B.
 			if (GameLayer.GetThis() != null && GameLayer.GetThis().gamePlayerDataB != null)
 			{
-				AddCoinWithValue(coinValue, treasure.transform.position, Config.Latitude.None, 0f, GameLayer.GetThis().gamePlayerDataB);
+				AddCoinWithValue(coinValue, treasure.transform.position, Config.Latitude.None, 0f, GameLayer.GetThis().gamePlayerDataB, false);
 				treasure.GetComponent<Treasure>().PickTreasure(GameLayer.GetThis().gamePlayerDataB);
 			}
 			
