@@ -15,6 +15,7 @@ public class TutorialCandyLayer : GameLayer
     int currentStep;
     bool pickCandy;
     string[] cachedString;
+    bool tutorialEnded;
 
     #region UNITY_CALLBACKS
     public void Init()
@@ -244,6 +245,11 @@ public class TutorialCandyLayer : GameLayer
         }
         else        
         {
+            if(tutorialEnded) {
+                yield break;
+            }
+            tutorialEnded = true;
+
             // Step 3 is the end: the flag is saved first so the tutorial is not played again even
             // if the session ends during the rest of the teardown.
             PlayerData.GetThis().candyTutorialPlayed = true;
