@@ -213,10 +213,10 @@ public class Utils : MonoBehaviour
     public Vector2 Vector2DFromString(string inString)
     {
         // Expects one wrapping character at each end, e.g. "(1.5,2)" gives (1.5, 2); parsing
-        // follows the current culture.
+        // uses the invariant culture.
         string modifiedString = inString.Substring(1, inString.Length-2);
         string[] vectors = modifiedString.Split(new char[] {','});
-        Vector2 popCornVelocity = new Vector2(float.Parse(vectors[0]), float.Parse(vectors[1]));
+        Vector2 popCornVelocity = new Vector2(float.Parse(vectors[0], System.Globalization.CultureInfo.InvariantCulture), float.Parse(vectors[1], System.Globalization.CultureInfo.InvariantCulture));
         return popCornVelocity;
     }
 }
