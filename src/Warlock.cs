@@ -91,7 +91,7 @@ public class Warlock : MonoBehaviour
             case Warlock.Type.Elipha:
                 return MJsonTools.GetBool(Config.GetThis().immunitiesDict, "Elipha", "Color");
             case Warlock.Type.Nostradamus:
-                return MJsonTools.GetBool(Config.GetThis().immunitiesDict, "Paracelso", "Color");
+                return MJsonTools.GetBool(Config.GetThis().immunitiesDict, "Nostradamus", "Color");
             case Warlock.Type.Papus:
                 return MJsonTools.GetBool(Config.GetThis().immunitiesDict, "Papus", "Color");
             case Warlock.Type.Giordano:
@@ -115,7 +115,7 @@ public class Warlock : MonoBehaviour
             case Warlock.Type.Elipha:
                 return MJsonTools.GetBool(Config.GetThis().immunitiesDict, "Elipha", "Grey");
             case Warlock.Type.Nostradamus:
-                return MJsonTools.GetBool(Config.GetThis().immunitiesDict, "Paracelso", "Grey");
+                return MJsonTools.GetBool(Config.GetThis().immunitiesDict, "Nostradamus", "Grey");
             case Warlock.Type.Papus:
                 return MJsonTools.GetBool(Config.GetThis().immunitiesDict, "Papus", "Grey");
             case Warlock.Type.Giordano:
@@ -145,7 +145,7 @@ public class Warlock : MonoBehaviour
             case Warlock.Type.Elipha:
                 return MJsonTools.GetBool(Config.GetThis().immunitiesDict, "Elipha", "White");
             case Warlock.Type.Nostradamus:
-                return MJsonTools.GetBool(Config.GetThis().immunitiesDict, "Paracelso", "White");
+                return MJsonTools.GetBool(Config.GetThis().immunitiesDict, "Nostradamus", "White");
             case Warlock.Type.Papus:
                 return MJsonTools.GetBool(Config.GetThis().immunitiesDict, "Papus", "White");
             case Warlock.Type.Giordano:
@@ -169,7 +169,7 @@ public class Warlock : MonoBehaviour
             case Warlock.Type.Elipha:
                 return MJsonTools.GetBool(Config.GetThis().immunitiesDict, "Elipha", "Bomb");
             case Warlock.Type.Nostradamus:
-                return MJsonTools.GetBool(Config.GetThis().immunitiesDict, "Paracelso", "Bomb");
+                return MJsonTools.GetBool(Config.GetThis().immunitiesDict, "Nostradamus", "Bomb");
             case Warlock.Type.Papus:
                 return MJsonTools.GetBool(Config.GetThis().immunitiesDict, "Papus", "Bomb");
             case Warlock.Type.Giordano:
