@@ -72,6 +72,7 @@ public class WarlockMagicCircle: MonoBehaviour
 	{
 		// Cancels any running fade or scale-down so they cannot fight this fade-in.
 		StopAllCoroutines();
+		show = false;
 		gameObject.SetActive(true);
 		innerCircle.gameObject.SetActive(true);
 		outerCircle.gameObject.SetActive(true);
