@@ -130,11 +130,14 @@ public class WarlockOgmios : Warlock
 			ogmiosEnemiesDying++;
 			StartCoroutine(enemy.meteoriteDestructionWithIndex(ogmiosEnemiesDying, gameObject, "OgmiosEnemyDidDie")); 
 		}
+		if (enemies.Count == 0) {
+			DidShoot();
+		}
 	}
 
 	/// <summary>
 	/// Called by name as the callback, so it must keep this name. If no enemies were chosen, this
-	/// is never called, so DidShoot is not reached.
+	/// is never called, and DidShoot is called directly instead.
 	/// </summary>
 	void OgmiosEnemyDidDie(){
 		ogmiosEnemiesDying--;
