@@ -76,23 +76,25 @@ public class WarlockPapus : Warlock
 
     public IEnumerator CreateEyeFire()
     {
-        // eyeFire_ stays null until this wait ends, so DidShoot or Cancel running earlier would
-        // dereference null.
+        // eyeFire_ stays null until this wait ends, so DidShoot or Cancel running earlier skip
+        // hiding it, and the fire is then shown only if the power is still on.
         yield return StartCoroutine(Utils.GetThis().WaitForSeconds(0.5f));
 
         eyeFire_ = this.transform.Find("eye_fire");
-        eyeFire_.gameObject.SetActive(true);
+        eyeFire_.gameObject.SetActive(status == Status.Active || status == Status.Shooting);
     }
 
     public override void DidShoot()
     {
-        eyeFire_.gameObject.SetActive(false);
+        if (eyeFire_ != null)
+            eyeFire_.gameObject.SetActive(false);
         base.DidShoot();
     }
 
     public override void Cancel()
     {
-        eyeFire_.gameObject.SetActive(false);
+        if (eyeFire_ != null)
+            eyeFire_.gameObject.SetActive(false);
         base.Cancel();
     }
 
@@ -267,6 +269,12 @@ public class WarlockPapus : Warlock
             // Lasers are staggered, so the nth laser waits n times DelayBeetweenLasers.
             StartCoroutine(PapusLaserWithDestination(enemy, MJsonTools.GetFloat(powerDictionary_, "DelayBeetweenLasers") * sortOrder++));
         }
+
+        if (papusActiveLasers_ == 0)
+        {
+            PapusRemoveArrow();
+            DidShoot();
+        }
     }
 
     private IEnumerator PapusLaserWithDestination(Enemy enemy, float delay)
@@ -357,8 +365,8 @@ public class WarlockPapus : Warlock
     }
 
     /// <summary>
-    /// DidShoot runs only after the last laser ends; if the list was empty, no laser ever calls
-    /// this and the shot does not finish.
+    /// DidShoot runs only after the last laser ends; if the list was empty, PapusMoveArrowDidFinish
+    /// finishes the shot itself.
     /// </summary>
     private void PapusLaserDidEnd()
     {
