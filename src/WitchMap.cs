@@ -179,9 +179,13 @@ public class WitchMap : MonoBehaviour {
 	public void DoIdleAnimation(){
 		status = Status.Idle;
 		
+		// Stops the running item bob before resetting its position, so the old loop can't shift it
+		// further; the pet's walk to its idle point starts after, so it is not stopped with it.
+		StopAllCoroutines();
+
 		if(petSprite != null){
-			StartCoroutine(petSprite.EndFollowingWitch());
 			petSprite.Idle();
+			StartCoroutine(petSprite.EndFollowingWitch());
 		}
 		
 		if(anim != null){
@@ -192,9 +196,6 @@ public class WitchMap : MonoBehaviour {
 			towerButton.EndFollowingWitch();
 		}
 		
-		// Stops the running item bob before resetting its position, so the old loop can't shift it
-		// further.
-		StopAllCoroutines();
 		equippedItemSprite.localPosition = actualEquippedItemSpritePosition;
 		StartCoroutine("DoEquippedItemIdleAnimation");
 	}
@@ -243,7 +244,7 @@ public class WitchMap : MonoBehaviour {
 		equippedItemSprite.localPosition = actualEquippedItemSpritePosition;
 		// Lifts the item 4 units above its rest height for the walking pose.
 		PositionUtilities.SetY(equippedItemSprite, equippedItemSpritePosition.y + 4);
-		StartCoroutine("DoEquippedWalkAnimation");
+		StartCoroutine("DoEquippedItemWalkAnimation");
 	}
 
 	void DoEquippedWalkAnimation(){
@@ -482,6 +483,7 @@ public class WitchMap : MonoBehaviour {
 		if(petSprite != null){		
 			// The old pet is removed before any new one is made, so at most one pet follows the
 			// character.
+			mapLayer.mapElements.Remove(petSprite.transform);
 			DelayDestroy.Run(petSprite.gameObject, 0);
 		}
 		
