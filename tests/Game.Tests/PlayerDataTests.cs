@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Runtime.Serialization.Formatters.Binary;
 using Steamworks;
 using UnityEngine;
 using Xunit;
@@ -64,6 +65,24 @@ public class PlayerDataTests : EngineTest
 		PlayerData data = PlayerData.GetThis();
 		data.LoadSharedPlayerData();
 		Assert.Equal(0, data.gold);
+		SteamAPI.RunCallbacks();
+		AssertProgress(data);
+	}
+
+	// A cloud file that holds no save is passed over, and the progress is that of PlayerPrefs.
+	[Fact]
+	public void ACloudFileWithNoSaveInItLeavesTheLocalProgress()
+	{
+		MakeProgress(PlayerData.GetThis());
+		MemoryStream other = new MemoryStream();
+		new BinaryFormatter().Serialize(other, "no save");
+		SteamRemoteStorage.FileWriteAsync("Supermagical/SaveGameData.dat", other.ToArray(), (uint)other.Length);
+		SteamAPI.RunCallbacks();
+
+		EngineLoop.Reset();
+		SteamManager.Initialized = true;
+		PlayerData data = PlayerData.GetThis();
+		data.LoadSharedPlayerData();
 		SteamAPI.RunCallbacks();
 		AssertProgress(data);
 	}

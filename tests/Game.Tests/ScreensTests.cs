@@ -37,4 +37,36 @@ public class ScreensTests : EngineTest
 
 		Assert.NotNull(GameObject.Find("Layer").transform.Find("credits_layer"));
 	}
+
+	// The map's buildings are stones with no particles; they still get their collider.
+	[Fact]
+	public void AMapStoneWithNoParticlesGetsItsCollider()
+	{
+		Managers();
+		MagicStone stone = Make<MagicStone>();
+		stone.gameObject.AddComponent<BoxCollider2D>();
+		new GameObject("glow", typeof(SpriteRenderer)).transform.parent = stone.transform;
+		new GameObject("image", typeof(SpriteRenderer)).transform.parent = stone.transform;
+
+		stone.Init("map03", "building_01", null, null, false, false, false);
+
+		Assert.Equal(new Vector2(100f, 100f), stone.GetComponent<BoxCollider2D>().size);
+	}
+
+	// Outside a match the candy bag is checked against the player's own stock.
+	[Fact]
+	public void TheShopRefusesTheCandyBagOutsideAMatchWhenAColourIsFull()
+	{
+		Managers();
+		AudioManager.Initialize();
+		PlayerData.GetThis().SetCandies(99, Config.SpriteColor.kRed);
+		MultiplayerShopConsumables shop = Make<MultiplayerShopConsumables>();
+		shop.SFX_city_nope = Resources.Load<AudioClip>("Sounds/SFX/M002-MENU_CLICK");
+		Card bag = Make<Card>();
+		bag.name = "BagCandy";
+
+		shop.TryBuyItem(bag);
+
+		Assert.NotNull(GameObject.Find("sound_tmp_" + shop.SFX_city_nope.name));
+	}
 }

@@ -107,8 +107,9 @@ public class EngineJobTests : EngineTest
 		new GameObject("camera", typeof(Camera), typeof(CameraAdaptable)) { tag = "MainCamera" };
 		EngineLoop.RunFrame();
 		AudioManager.Initialize();
-		AudioManager.SetAudioCategoryValue("SFX", 0.5f);
 		AudioClip clip = Resources.Load<AudioClip>("Sounds/SFX/M002-MENU_CLICK");
+		Assert.Equal(1f, AudioManager.PlaySound(clip).volume);
+		AudioManager.SetAudioCategoryValue("SFX", 0.5f);
 
 		Assert.Equal(0.5f, AudioManager.PlaySound(clip).volume);
 		AudioSource loop = AudioManager.PlaySound(clip, true);
