@@ -34,7 +34,7 @@ public class Eagle : MonoBehaviour
         return eagle;
     }
 
-    private void UpdateRotationAndFlip(Vector3 origin, Vector3 direction)
+    private void UpdateRotationAndFlip(Vector3 origin, Vector3 destination)
     {
         Transform eagleBody = transform.Find("image");
 
@@ -42,16 +42,16 @@ public class Eagle : MonoBehaviour
         var angle = 110f;
 
         // Mirrors the sprite when flying right to left.
-        if (origin.x > direction.x)
+        if (origin.x > destination.x)
         {
             eagleBody.localScale = new Vector3(-1, 1, 1);
         }
-        else if (origin.x <= direction.x)
+        else if (origin.x <= destination.x)
         {
             eagleBody.localScale = new Vector3(1, 1, 1);
         }
 
-        eagleBody.eulerAngles = Vector3.back * ((Mathf.Rad2Deg * Utils.calcAngleWithPoints(direction.x, direction.y, origin.x, origin.y)) + angle);
+        eagleBody.eulerAngles = Vector3.back * ((Mathf.Rad2Deg * Utils.calcAngleWithPoints(destination.x, destination.y, origin.x, origin.y)) + angle);
     }
 
     private void RepositionOnMapEdge()

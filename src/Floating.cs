@@ -11,8 +11,8 @@ public class Floating : MonoBehaviour {
 	
 	public static Floating GetThis() {
 		if (this_float == null) {
-			GameObject fadetoGameobject = new GameObject("FloatingHelper");
-			this_float = fadetoGameobject.AddComponent<Floating>();
+			GameObject floatingGameobject = new GameObject("FloatingHelper");
+			this_float = floatingGameobject.AddComponent<Floating>();
 		}
 		return this_float;
 	}

@@ -351,7 +351,7 @@ public class MapLayer : MonoBehaviour
                 }
             }
 
-            Vector2 facebookPosition = Utils.GetThis().Vector2DFromString(MJsonTools.GetKey<string>(cityDictionary, "ShopPosition"));
+            Vector2 shopPosition = Utils.GetThis().Vector2DFromString(MJsonTools.GetKey<string>(cityDictionary, "ShopPosition"));
             Vector2 manuelPosition = Utils.GetThis().Vector2DFromString(MJsonTools.GetKey<string>(cityDictionary, "ManuelPosition"));
             bool flipManuel = MJsonTools.GetBool(cityDictionary, "ManuelFlipX");
             Hashtable mapItems = MJsonTools.GetKey<Hashtable>(cityDictionary, "MapItems");
@@ -372,7 +372,7 @@ public class MapLayer : MonoBehaviour
 
             Vector2 position = Utils.GetThis().Vector2DFromString(MJsonTools.GetKey<string>(cityDictionary, "Position"));
 
-            City city = City.CreateCity(cityName, stage, type, boss, unlockWarlock, cityItemsArray, cityRequisitesArray, facebookPosition, manuelPosition, flipManuel,
+            City city = City.CreateCity(cityName, stage, type, boss, unlockWarlock, cityItemsArray, cityRequisitesArray, shopPosition, manuelPosition, flipManuel,
                 mapItems, mCityStatus, mcityClosedStatus, medalType);
 
             citiesArray.Add(city);

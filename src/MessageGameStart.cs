@@ -34,20 +34,20 @@ public class MessageGameStart : MonoBehaviour
 		GameObject obj = GameObject.Find("game_start");
 		if(obj == null) obj = CacheManager.GetThis().GetFromCache("game_start", "messages");
 
-		MessageGameStart gameOver = obj.GetComponent<MessageGameStart>();
+		MessageGameStart gameStart = obj.GetComponent<MessageGameStart>();
 		string string_key = string.Empty;
 		switch(mode)
 		{
 			case Modes.Normal: string_key = "battle_getready"; break;
 			// Must be set before Init so the right background is kept.
-			case Modes.Multiplayer: gameOver.isMultiplayer = true; string_key = "battle_getready"; break;
+			case Modes.Multiplayer: gameStart.isMultiplayer = true; string_key = "battle_getready"; break;
 			case Modes.Timed: string_key = "battle_timemode"; break;
 			case Modes.Puzzle: string_key = "battle_puzzle"; break;
 			case Modes.Bomb: string_key = "battle_bomb"; break;
 			case Modes.Bonus: string_key = "battle_bonus"; break;
 		}
-		gameOver.Init(StringResources.GetThis().GetString(string_key, string.Empty));
-		return gameOver;
+		gameStart.Init(StringResources.GetThis().GetString(string_key, string.Empty));
+		return gameStart;
 	}
 
 	public static MessageGameStart EventGameStartBoss(string text)

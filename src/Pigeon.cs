@@ -125,16 +125,16 @@ public class Pigeon : MonoBehaviour
 			yield return base.StartCoroutine(MoveBy.Run(pigeon, pigeonIntraFloatDuration, new Vector3(-movement, -movement)));
 		}
 	}
-	private void UpdateRotationAndFlip(Vector3 origin, Vector3 direction)
+	private void UpdateRotationAndFlip(Vector3 origin, Vector3 destination)
 	{
 		float num = -48f;
-		if (direction.x < 0f)
+		if (destination.x < 0f)
 		{
 			num *= 1.5f;
 		}
 		// 57.29578 converts radians to degrees. The flock is turned to face from its start point
 		// toward its destination.
-		base.transform.eulerAngles = Vector3.back * (57.29578f * Utils.calcAngleWithPoints(direction.x, direction.y, origin.x, origin.y));
+		base.transform.eulerAngles = Vector3.back * (57.29578f * Utils.calcAngleWithPoints(destination.x, destination.y, origin.x, origin.y));
 	}
 	private void RepositionOnMapEdge()
 	{

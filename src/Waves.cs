@@ -47,34 +47,34 @@ public class Waves : MonoBehaviour
 		Hashtable hashtable = MJsonTools.hashtableFromJson(textAsset.text);
 		foreach (DictionaryEntry dictionaryEntry in hashtable)
 		{
-			Hashtable hashtable2 = dictionaryEntry.Value as Hashtable;
-			Vector2 movement = Utils.GetThis().Vector2DFromString(MJsonTools.GetKey<string>(hashtable2, "movement"));
+			Hashtable groupDictionary = dictionaryEntry.Value as Hashtable;
+			Vector2 movement = Utils.GetThis().Vector2DFromString(MJsonTools.GetKey<string>(groupDictionary, "movement"));
 			// Each group has one shared movement vector. Every wave in the group jumps by it and
 			// then drifts back.
 			this.groupMovement.Add(Utils.GetThis().CorrectPosition(movement));
-			Transform transform = new GameObject().transform;
-			transform.name = (string)dictionaryEntry.Key;
-			transform.parent = base.transform;
-			this.wavesGroups.Add(transform);
-			foreach (Hashtable hashtable3 in (hashtable2["waves"] as ArrayList))
+			Transform group = new GameObject().transform;
+			group.name = (string)dictionaryEntry.Key;
+			group.parent = base.transform;
+			this.wavesGroups.Add(group);
+			foreach (Hashtable waveDictionary in (groupDictionary["waves"] as ArrayList))
 			{
-				string path = "wave_" + MJsonTools.GetKey<string>(hashtable3, "wave");
-				float a = MJsonTools.GetFloat(hashtable3, "scale", 0f);
-				float a2 = MJsonTools.GetFloat(hashtable3, "rotation", 0f);
-				Vector2 position = Utils.GetThis().Vector2DFromString(MJsonTools.GetKey<string>(hashtable3, "position"));
+				string path = "wave_" + MJsonTools.GetKey<string>(waveDictionary, "wave");
+				float scale = MJsonTools.GetFloat(waveDictionary, "scale", 0f);
+				float rotation = MJsonTools.GetFloat(waveDictionary, "rotation", 0f);
+				Vector2 position = Utils.GetThis().Vector2DFromString(MJsonTools.GetKey<string>(waveDictionary, "position"));
 				position = Utils.GetThis().CorrectPosition(position);
-				a2 = Utils.GetThis().CorrectRotation(a2);
+				rotation = Utils.GetThis().CorrectRotation(rotation);
 				if (currentMap == "map02")
 				{
 					// On map02, wave positions are stored relative to the map layer's origin, so
 					// that offset is added here.
-					Vector2 b = new Vector2(base.transform.parent.GetComponent<MapLayer>().xIni, base.transform.parent.GetComponent<MapLayer>().yIni);
-					position += b;
+					Vector2 mapOrigin = new Vector2(base.transform.parent.GetComponent<MapLayer>().xIni, base.transform.parent.GetComponent<MapLayer>().yIni);
+					position += mapOrigin;
 				}
 				Transform fromCache = CacheManager.GetThis().GetFromCache(path, "Map").transform;
-				fromCache.parent = transform.transform;
-				fromCache.localScale = new Vector3(a, a, 1f);
-				fromCache.eulerAngles = new Vector3(0f, 0f, a2);
+				fromCache.parent = group;
+				fromCache.localScale = new Vector3(scale, scale, 1f);
+				fromCache.eulerAngles = new Vector3(0f, 0f, rotation);
 				fromCache.position = new Vector3(position.x, position.y, (float)this.zMapDetailsUpper);
 				// Each wave starts fully transparent until its group animates.
 				base.StartCoroutine(FadeTo.GetThis().Run(fromCache, 0f, 0f));
@@ -88,11 +88,11 @@ public class Waves : MonoBehaviour
 	}
 	public void Destroy()
 	{
-		foreach (Transform transform in base.transform)
+		foreach (Transform group in base.transform)
 		{
-			foreach (Transform transform2 in transform)
+			foreach (Transform wave in group)
 			{
-				DelayDestroy.Run(transform2.gameObject, 0f);
+				DelayDestroy.Run(wave.gameObject, 0f);
 			}
 		}
 		DelayDestroy.Run(base.gameObject, 0f);
