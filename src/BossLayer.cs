@@ -174,7 +174,7 @@ public class BossLayer : GameLayer
 
         bossNumber = bossDictionary.GetInt("BossNumber", 0);
 
-        sequenceArray = (ArrayList) bossDictionary.GetKey<ArrayList>("Sequence");
+        sequenceArray = bossDictionary.GetKey<ArrayList>("Sequence");
 
         warlockPosition = new Vector3(-486.6714f, 289.2383f, 0f);
 
@@ -937,7 +937,7 @@ public class BossLayer : GameLayer
         }
         else
         {
-            Hashtable item = (Hashtable) sequenceArray.GetKey<Hashtable>(currentStep);
+            Hashtable item = sequenceArray.GetKey<Hashtable>(currentStep);
             currentStep++;
 
             switch (item.GetKey<string>("Type"))

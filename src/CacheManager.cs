@@ -74,7 +74,7 @@ public class CacheManager : MonoBehaviour
 			pendingResources.Remove(name);
 		}
 
-		GameObject origin = Object.Instantiate(request.asset as GameObject) as GameObject;
+		GameObject origin = Object.Instantiate(request.asset as GameObject);
 
 		if(origin!=null)
 		{
@@ -111,7 +111,7 @@ public class CacheManager : MonoBehaviour
 			if (pendingResources.Contains(name))
 				pendingResources.Remove(name);
 			
-			GameObject origin = Object.Instantiate(Resources.Load(folder + "/" + name) as GameObject) as GameObject;
+			GameObject origin = Object.Instantiate(Resources.Load(folder + "/" + name) as GameObject);
 			
 			if(origin!=null)
 			{
@@ -139,7 +139,7 @@ public class CacheManager : MonoBehaviour
 		// quantity 5 creates 3.
 		for(int i=arrayList.Count; i<quantity; i++)
 		{
-			GameObject newObject = Object.Instantiate(origin) as GameObject;
+			GameObject newObject = Object.Instantiate(origin);
 			newObject.name = origin.name;
 			newObject.transform.parent = transform;
 			arrayList.Add(newObject);

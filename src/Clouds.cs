@@ -41,7 +41,7 @@ public class Clouds : MonoBehaviour
 		cloud.parent = transform;
 		cloud.localPosition = Utils.GetThis().CorrectPosition(position);
 		
-		((SpriteRenderer)cloud.Find("image").GetComponent<SpriteRenderer>()).color = new Color(1f, 1f, 1f, 0.94f);
+		cloud.Find("image").GetComponent<SpriteRenderer>().color = new Color(1f, 1f, 1f, 0.94f);
 		//shadow
 		Transform shadow = cloud.Find("image/shadow");
 		shadow.transform.localScale = new Vector3(2, 2, 1);

@@ -142,7 +142,7 @@ public class Enemy : MonoBehaviour
 		isScreaming = false;
 
 		StartCoroutine(TintTo.GetThis().Run(enemy.transform, 0, Color.white));
-		StartCoroutine(TintTo.GetThis().Run((Transform) transform.Find("shadow"), 0, Color.white));
+		StartCoroutine(TintTo.GetThis().Run(transform.Find("shadow"), 0, Color.white));
 
 		column = row = -1;
 		columnIsEven = false;

@@ -202,7 +202,7 @@ public class GameLayer : MonoBehaviour
 		string backgroundName = stageDictionary.GetKey<string>("Background");
 		if (backgroundName != null)
 		{
-			background = (Instantiate(Resources.Load("images/Game/Background/" + backgroundName) as GameObject, new Vector3(0f, 0f, 90f), Quaternion.identity) as GameObject).transform;
+			background = Instantiate(Resources.Load("images/Game/Background/" + backgroundName) as GameObject, new Vector3(0f, 0f, 90f), Quaternion.identity).transform;
 			background.name = "backgroundImage";
 			background.parent = transform;
 		}

@@ -13,7 +13,7 @@ public class GameManager : MonoBehaviour {
 	{
 		if(manager==null)
 		{
-			game_g = ((GameObject)Instantiate(Resources.Load("layers/game_manager"))) as GameObject;
+			game_g = (GameObject)Instantiate(Resources.Load("layers/game_manager"));
 			
 			game_g.name = "GameManager";
 			
@@ -37,7 +37,7 @@ public class GameManager : MonoBehaviour {
 	{
 		if(game_g==null)
 		{
-			game_g = ((GameObject)Instantiate(Resources.Load("layers/game_manager"))) as GameObject;
+			game_g = (GameObject)Instantiate(Resources.Load("layers/game_manager"));
 			
 			game_g.name = "GameManager";
 			

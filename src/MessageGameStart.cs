@@ -188,12 +188,12 @@ public class MessageGameStart : MonoBehaviour
 
 		// Instantiated rather than cached, and parented under Go, so they are removed with the
 		// banner.
-		GameObject particles = (GameObject)GameObject.Instantiate(go_particles);
+		GameObject particles = GameObject.Instantiate(go_particles);
 		particles.transform.parent = text_obj.Find("Go");
 		particles.transform.localPosition = new Vector3(0, 0, -2);
 		particles.GetComponent<ParticleSystem>().Play();
 
-		GameObject goAura = (GameObject)GameObject.Instantiate(go_aura);
+		GameObject goAura = GameObject.Instantiate(go_aura);
 		goAura.transform.parent = text_obj.Find("Go");
 		goAura.transform.localPosition = new Vector3(0, 0, -2);
 	}

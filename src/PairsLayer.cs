@@ -112,7 +112,7 @@ public class PairsLayer : ManuelLayer
 
 		for (int j = 0; j < pairsRows; j++) {
 			for (int i = 0; i < pairsColumns; i++) {
-				Card card = (Card)Card.Init(
+				Card card = Card.Init(
 					(string)cardsArray[j*pairsColumns+i],
 					new Vector3(-650 + dx*i, 380 + dy*j, zPairsInactiveCard),
 					false
@@ -424,7 +424,7 @@ public class PairsLayer : ManuelLayer
 				break;
 			}
 
-			GameObject singleItem = (GameObject)CacheManager.GetThis().GetFromCache("item_pairs", "objects");
+			GameObject singleItem = CacheManager.GetThis().GetFromCache("item_pairs", "objects");
 			singleItem.transform.parent = transform;
 			// Each new item type is stacked distanceItems lower. Example: the third distinct item
 			// sits at y = 400 - 100*2 = 200. The Count is read before this item is added.
@@ -568,7 +568,7 @@ public class PairsLayer : ManuelLayer
 	}
 
 	private void AddItemParticles(Vector3 position) {
-		GameObject itemParticles = (GameObject)CacheManager.GetThis().GetFromCache("pairs_item", "particles");
+		GameObject itemParticles = CacheManager.GetThis().GetFromCache("pairs_item", "particles");
 		itemParticles.transform.parent = transform;
 		itemParticles.transform.position = position;
 		itemParticles.transform.SetZ(zPairsParticles);

@@ -32,19 +32,19 @@ public class ShopButton : MonoBehaviour
         // always uses C.
         if(PlayerData.GetThis().currentMap.Equals("map02") && city.shopPosition.y >= 2292)
         {
-            ((SpriteRenderer)sign.GetComponent<SpriteRenderer>()).sprite = this.shopSignB;
+            sign.GetComponent<SpriteRenderer>().sprite = this.shopSignB;
         }
         else if(PlayerData.GetThis().currentMap.Equals("map02") && city.shopPosition.y < 2292)
         {
-            ((SpriteRenderer)sign.GetComponent<SpriteRenderer>()).sprite = this.shopSignA1;
+            sign.GetComponent<SpriteRenderer>().sprite = this.shopSignA1;
         }
         else if(PlayerData.GetThis().currentMap.Equals("map03"))
         {
-            ((SpriteRenderer)sign.GetComponent<SpriteRenderer>()).sprite = this.shopSignC;
+            sign.GetComponent<SpriteRenderer>().sprite = this.shopSignC;
         }
         else
         {
-            ((SpriteRenderer)sign.GetComponent<SpriteRenderer>()).sprite = this.shopSignA;
+            sign.GetComponent<SpriteRenderer>().sprite = this.shopSignA;
         }
 
         // put me in the right spot 
@@ -135,15 +135,15 @@ public class ShopButton : MonoBehaviour
         // Resources instead of the assigned sprites.
         if(PlayerData.GetThis().currentMap.Equals("map02") && city.shopPosition.y >= 1424f)
         {
-            ((SpriteRenderer)this.sign.GetComponent<SpriteRenderer>()).sprite = ((Sprite)Resources.Load("images/Map/shop_sign_b", typeof(Sprite)));
+            this.sign.GetComponent<SpriteRenderer>().sprite = ((Sprite)Resources.Load("images/Map/shop_sign_b", typeof(Sprite)));
         }
         else if(PlayerData.GetThis().currentMap.Equals("map03"))
         {
-            ((SpriteRenderer)this.sign.GetComponent<SpriteRenderer>()).sprite = ((Sprite)Resources.Load("images/Map/shop_sign_c", typeof(Sprite)));
+            this.sign.GetComponent<SpriteRenderer>().sprite = ((Sprite)Resources.Load("images/Map/shop_sign_c", typeof(Sprite)));
         }
         else
         {
-            ((SpriteRenderer)this.sign.GetComponent<SpriteRenderer>()).sprite = ((Sprite)Resources.Load("images/Map/shop_sign_a", typeof(Sprite)));
+            this.sign.GetComponent<SpriteRenderer>().sprite = ((Sprite)Resources.Load("images/Map/shop_sign_a", typeof(Sprite)));
         }
     }
 }

@@ -139,7 +139,7 @@ public class SpellFired : MonoBehaviour {
             rebounded = true;
             
 			Vector3 pos = new Vector3(transform.position.x, transform.position.y, transform.position.z-1);
-            GameObject wb = Instantiate(wall_bounce, pos, Quaternion.identity) as GameObject;
+            GameObject wb = Instantiate(wall_bounce, pos, Quaternion.identity);
             wb.GetComponent<WallRebound>().initWallRebound (pos.y > 0);
             
 			// After a bounce it still moves this step, so it does not test the same collider again

@@ -43,7 +43,7 @@ public class SpellbookDialog : MonoBehaviour {
 		GameObject spellbook_dialog = CacheManager.GetThis().GetFromCache("spellbook_dialog", "tower");
 		spellbook_dialog.transform.parent = parent;
 		
-		SpellbookDialog component = spellbook_dialog.GetComponent<SpellbookDialog>() as SpellbookDialog;
+		SpellbookDialog component = spellbook_dialog.GetComponent<SpellbookDialog>();
 		component.InitComponent(spellbookInit);
 
 		return(component);
@@ -167,7 +167,7 @@ public class SpellbookDialog : MonoBehaviour {
 			// twice.
 			cookButton.Disable(false);
 			buyButton.Disable(false);
-			((TowerSpellbookLayer)spellbook.transform.parent.GetComponent<TowerSpellbookLayer>()).CookSequence(spellbook, itemSpritesArray);
+			spellbook.transform.parent.GetComponent<TowerSpellbookLayer>().CookSequence(spellbook, itemSpritesArray);
 			switch(spellbook.type) {
 				case Spellbook.Type.Candymagic:
 					break;

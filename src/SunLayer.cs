@@ -125,7 +125,7 @@ public class SunLayer : MonoBehaviour {
 			Color temp = transform.Find ("ray" + rayNumber).GetComponent<SpriteRenderer>().color;
 			int alpha = (int)((temp.a*255) + 1);
 			yield return StartCoroutine(TintTo.GetThis().Run(transform.Find ("ray" + rayNumber), 2f, new Color(1,1,1, Random.Range(0,alpha)/2/255)));
-			yield return StartCoroutine(TintTo.GetThis().Run(transform.Find ("ray" + rayNumber), 1.5f, (Color)temp));
+			yield return StartCoroutine(TintTo.GetThis().Run(transform.Find ("ray" + rayNumber), 1.5f, temp));
 		}
 		// Starts the next cycle, so each ray loops until StopAllCoroutines or the object is
 		// disabled.

@@ -272,15 +272,15 @@ public class TowerDressroomLayer : TowerBaseLayer {
 			
 			// The item now lives in the slot, so it must no longer count as the one being dragged.
 			draggedElement = null;
-			((GameObject)dress.transform.Find("image").gameObject).SetActive(false);
-			((GameObject)dress.transform.Find("shadow").gameObject).SetActive(false);
+			dress.transform.Find("image").gameObject.SetActive(false);
+			dress.transform.Find("shadow").gameObject.SetActive(false);
 			
 			// Only a different dress is sent home; equipping the same dress again just moves it
 			// back onto the witch.
 			if (slotDress != null && slotDress.type != dress.type) {
 				
-				((GameObject)slotDress.transform.Find("image").gameObject).SetActive(true);
-				((GameObject)slotDress.transform.Find("shadow").gameObject).SetActive(true);
+				slotDress.transform.Find("image").gameObject.SetActive(true);
+				slotDress.transform.Find("shadow").gameObject.SetActive(true);
 				towerLayer.menu.ReturningTactil(slotDress.transform);
 				ReturnElement(slotDress.transform, dressPositions[(int)slotDress.type], true);
 				
@@ -316,8 +316,8 @@ public class TowerDressroomLayer : TowerBaseLayer {
 		// Requires slotDress to be set; TouchMoved calls this only when the dragged dress is the
 		// one in the slot.
 		towerLayer.menu.ReturningTactil(slotDress.transform);
-		((GameObject)slotDress.transform.Find("image").gameObject).SetActive(true);
-		((GameObject)slotDress.transform.Find("shadow").gameObject).SetActive(true);
+		slotDress.transform.Find("image").gameObject.SetActive(true);
+		slotDress.transform.Find("shadow").gameObject.SetActive(true);
 		slotDress = null;
 		
 		// Default is the value stored for "no dress".

@@ -149,7 +149,7 @@ public class TreasureLayer : MonoBehaviour
 		{
 			// A whole number from 1 to 100. The int Range excludes 100, so it gives 0..99, then +1
 			// is added.
-			float random = (int)UnityEngine.Random.Range(0, 100) + 1;
+			float random = UnityEngine.Random.Range(0, 100) + 1;
 			// Above 15 enemies the coin roll runs even when a bottle dropped. The coin roll
 			// subtracts from the already reduced value, so the chances add up. With soda 10 and
 			// coin 20, rolls 1..10 give a bottle and a coin, and 11..30 give a coin only.
@@ -282,7 +282,7 @@ public class TreasureLayer : MonoBehaviour
 			if (nextLatitude == initialLatitude)
 			{	
 				// Choose an alternated latitude
-				nextLatitude = (Config.Latitude)(((int)initialLatitude + (int)(latitudeDelta/System.Math.Abs(latitudeDelta))) % ((int)Config.GetThis().kLastLatitude + 1));
+				nextLatitude = (Config.Latitude)(((int)initialLatitude + latitudeDelta/System.Math.Abs(latitudeDelta)) % ((int)Config.GetThis().kLastLatitude + 1));
 			}
 		}
 		

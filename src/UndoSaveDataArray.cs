@@ -25,7 +25,7 @@ public class UndoSaveDataArray
             sharedUndoSaveDataArray = new UndoSaveDataArray();
             // One extra slot is kept for the step being recorded, so UndoMaxChain finished steps
             // stay available.
-            sharedUndoSaveDataArray.maxSteps = (int)Config.GetThis().IntWithDictionary("Quantities", "UndoMaxChain");
+            sharedUndoSaveDataArray.maxSteps = Config.GetThis().IntWithDictionary("Quantities", "UndoMaxChain");
             sharedUndoSaveDataArray.maxSteps++;
             sharedUndoSaveDataArray.steps=new ArrayList();
         }

@@ -308,7 +308,7 @@ public class WarlockPapus : Warlock
         // Particles creation
         GameObject particlesGO = CacheManager.GetThis().GetFromCache("spell_fired", "particles");
 
-        ParticleSystem particles = (ParticleSystem)particlesGO.GetComponent<ParticleSystem>();
+        ParticleSystem particles = particlesGO.GetComponent<ParticleSystem>();
 
         particles.startColor = Config.GetThis().ParticleColorForSpriteColor(Config.SpriteColor.kRed);
         particles.transform.parent = laser.transform;
