@@ -216,7 +216,6 @@ public class Utils : MonoBehaviour
         // uses the invariant culture.
         string modifiedString = inString.Substring(1, inString.Length-2);
         string[] vectors = modifiedString.Split(new char[] {','});
-        Vector2 popCornVelocity = new Vector2(float.Parse(vectors[0], System.Globalization.CultureInfo.InvariantCulture), float.Parse(vectors[1], System.Globalization.CultureInfo.InvariantCulture));
-        return popCornVelocity;
+        return new Vector2(float.Parse(vectors[0], System.Globalization.CultureInfo.InvariantCulture), float.Parse(vectors[1], System.Globalization.CultureInfo.InvariantCulture));
     }
 }

@@ -191,8 +191,7 @@ public class Warlock : MonoBehaviour
         {
             warlockName = warlockName.ToLower();
         }
-        string str = warlockName;
-        switch (str)
+        switch (warlockName)
         {
             case "paracelso":
                 return Warlock.Type.Paracelso;
@@ -300,8 +299,7 @@ public class Warlock : MonoBehaviour
     /// </summary>
     public static string WarlockNameForType(Warlock.Type type)
     {
-        Warlock.Type type2 = type;
-        switch (type2)
+        switch (type)
         {
             case Warlock.Type.None:
                 return "None";
