@@ -26,7 +26,7 @@ public class CreditsLayer : MonoBehaviour
 
         // Awards are checked once on entry, so reaching the credits is what grants them.
         if (PlayerData.GetThis().AllCityClearedForMap("map03"))
-            PlayerData.GetThis().UnlockAward(5);
+            PlayerData.GetThis().UnlockAward((int)Award.Type.Map03);
         if (PlayerData.GetThis().AllCityStarsForMap("map03"))
             PlayerData.GetThis().UnlockAward(6);
 

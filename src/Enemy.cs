@@ -933,7 +933,7 @@ public class Enemy : MonoBehaviour
 		{
 			// The factor converts radians to degrees. The 27 degree offset lines the sprite's tail
 			// up with its direction of flight.
-			float angle = 57.29578f * Utils.calcAngleWithPoints(destination.x, destination.y,
+			float angle = Mathf.Rad2Deg * Utils.calcAngleWithPoints(destination.x, destination.y,
 			                                                    meteorite.transform.position.x, meteorite.transform.position.y);
 			meteorite.transform.eulerAngles = Vector3.back * (angle + 27);
 			

@@ -132,9 +132,9 @@ public class Pigeon : MonoBehaviour
 		{
 			num *= 1.5f;
 		}
-		// 57.29578 converts radians to degrees. The flock is turned to face from its start point
+		// Rad2Deg converts radians to degrees. The flock is turned to face from its start point
 		// toward its destination.
-		base.transform.eulerAngles = Vector3.back * (57.29578f * Utils.calcAngleWithPoints(destination.x, destination.y, origin.x, origin.y));
+		base.transform.eulerAngles = Vector3.back * (Mathf.Rad2Deg * Utils.calcAngleWithPoints(destination.x, destination.y, origin.x, origin.y));
 	}
 	private void RepositionOnMapEdge()
 	{

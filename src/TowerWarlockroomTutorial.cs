@@ -324,9 +324,9 @@ public class TowerWarlockroomTutorial : TowerWarlockroomLayer
 		}
 		handHidden = false;
 		((Component)handPointer).GetComponent<SpriteRenderer>().color = new Color(1f, 1f, 1f, 0f);
-		// The delay constant 0.8 doubles as the resting scale; the loop shrinks to 0.6 to mimic a
-		// press and returns to 0.8.
-		handPointer.localScale = new Vector3(towerHandStartDelay, towerHandStartDelay, 1f);
+		// The hand rests at scale 0.8; the loop shrinks it to 0.6 to mimic a press and returns to
+		// 0.8.
+		handPointer.localScale = new Vector3(towerHandPointerScaleIn, towerHandPointerScaleIn, 1f);
 		// Loops until HideHand sets handHidden; each pass takes about 0.4 + 1.2 + 0.4 + 1.6 = 3.6
 		// seconds.
 		while (!handHidden)
@@ -335,7 +335,7 @@ public class TowerWarlockroomTutorial : TowerWarlockroomLayer
 			StartCoroutine(FadeTo.GetThis().Run(handPointer, towerHandFadeFuration, 1f));
 			yield return StartCoroutine(ScaleTo.GetThis().Run(handPointer, towerHandPointerScaleDuration, towerHandPointerScaleOut));
 			yield return StartCoroutine(MoveTo.Run(handPointer, towerHandMoveDuration, toPoint, MoveTo.Movement.Lineal));
-			yield return StartCoroutine(ScaleTo.GetThis().Run(handPointer, towerHandPointerScaleDuration, towerHandStartDelay));
+			yield return StartCoroutine(ScaleTo.GetThis().Run(handPointer, towerHandPointerScaleDuration, towerHandPointerScaleIn));
 			StartCoroutine(FadeTo.GetThis().Run(handPointer, towerHandFadeFuration, 0f));
 			yield return new WaitForSeconds(towerHandEndDelay * 2f);
 		}

@@ -294,9 +294,9 @@ public class WarlockPapus : Warlock
         float yDist = (finalPosition.y - papusInitialLaserPosition_.y);
         float distance = Mathf.Sqrt(xDist * xDist + yDist * yDist) + 12;
 
-        // Converts radians to degrees with 57.29578. Atan divides dy by dx, so a target straight
+        // Converts radians to degrees with Rad2Deg. Atan divides dy by dx, so a target straight
         // above or below the start divides by zero.
-        var angle = -57.29578f * Mathf.Atan((finalPosition.y - papusInitialLaserPosition_.y) / (finalPosition.x - papusInitialLaserPosition_.x));
+        var angle = -Mathf.Rad2Deg * Mathf.Atan((finalPosition.y - papusInitialLaserPosition_.y) / (finalPosition.x - papusInitialLaserPosition_.x));
 
         laser.transform.eulerAngles = Vector3.back * angle;
 

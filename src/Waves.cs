@@ -24,7 +24,7 @@ public class Waves : MonoBehaviour
 	/// <summary>
 	/// Holds one counter per group. This means a config may define at most 30 groups.
 	/// </summary>
-	private int[] groupAnimatingWaves = new int[30];
+	private int[] groupAnimatingWaves = new int[maxWaveGroups];
 	public static GameObject Init(MapLayer mapLayerIn, float z)
 	{
 		Transform transform = mapLayerIn.transform.Find("waves");
@@ -80,7 +80,7 @@ public class Waves : MonoBehaviour
 				base.StartCoroutine(FadeTo.GetThis().Run(fromCache, 0f, 0f));
 			}
 		}
-		for (int i = 0; i < 30; i++)
+		for (int i = 0; i < maxWaveGroups; i++)
 		{
 			this.groupAnimatingWaves[i] = 0;
 		}
@@ -105,14 +105,14 @@ public class Waves : MonoBehaviour
 	private System.Collections.IEnumerator DoWaves()
 	{
 		int i = 0;
-		while (i < 3)
+		while (i < waveSuperGroups)
 		{
 			int z = i;
 			while (z < this.wavesGroups.Count)
 			{
-				yield return new WaitForSeconds(3f * (float)i);
+				yield return new WaitForSeconds(waveSuperGroupDelay * i);
 				this.DoWaveGroup(z);
-				z += 3;
+				z += waveSuperGroups;
 			}
 			i++;
 		}
@@ -142,7 +142,7 @@ public class Waves : MonoBehaviour
 			// over 3 seconds while the fade plays, so its resting position never drifts.
 			yield return base.StartCoroutine(MoveBy.Run(child, 0f, this.groupMovement[waveGroupIndex]));
 			child.GetComponent<Animator>().Play("fade");
-			base.StartCoroutine(MoveBy.Run(child, 3f, -this.groupMovement[waveGroupIndex]));
+			base.StartCoroutine(MoveBy.Run(child, waveMovementDuration, -this.groupMovement[waveGroupIndex]));
 			// The 4.65-second wait covers the fade animation before the wave is reset to "none".
 			yield return new WaitForSeconds(4.65f);
 			child.GetComponent<Animator>().Play("none");
