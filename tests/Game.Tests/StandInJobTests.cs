@@ -51,6 +51,15 @@ public class JsonReaderTests
 		Assert.Equal(7, doc.GetInt("missing", 7));
 		Assert.Equal(3, doc.toJson().hashtableFromJson().GetInt("a", "n"));
 	}
+
+	[Fact]
+	public void ArrayListReaderGivesNullForAnotherTypeOrPastTheEnd()
+	{
+		ArrayList list = "[{\"a\":2},\"x\"]".arrayListFromJson();
+		Assert.Equal(2, list.GetKey<Hashtable>(0).GetInt("a"));
+		Assert.Null(list.GetKey<Hashtable>(1));
+		Assert.Null(list.GetKey<string>(2));
+	}
 }
 
 public class EngineJobTests : EngineTest
