@@ -55,8 +55,8 @@ public class Treasure : MonoBehaviour
     private float coinDropOutRadius = 150;
 
     /// <summary>
-    /// Secret bonus coins are pickable and land in place with no spill arc. With no latitude and
-    /// pickable set, DropOut only waits, floats and fades.
+    /// Secret bonus coins are pickable and land in place with no spill arc. With no float drop,
+    /// DropOut does not run: the coin fades in at once and stays until picked.
     /// </summary>
     public void InitBonusSecret(int valueInit, Vector3 positionInit, GamePlayerData gamePlayerDataInit)
     {
