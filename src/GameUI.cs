@@ -123,8 +123,8 @@ public class GameUI : MonoBehaviour
 		slotsArray_ = new List<Transform>();
 		for (int i = 0; i < 8; i++)
 		{
-			Transform transform = base.transform.Find("slot" + i);
-			slotsArray_.Add(transform);
+			Transform slot = base.transform.Find("slot" + i);
+			slotsArray_.Add(slot);
 		}
 		if (!hideRegularUI)
 		{
@@ -147,16 +147,16 @@ public class GameUI : MonoBehaviour
 					}
 					// Only the first four puzzle spells are previewed and queued; spellsArray must
 					// be non-null when puzzleGame is true.
-					int num = spellsArray.Count;
-					if (num > 4)
+					int previewCount = spellsArray.Count;
+					if (previewCount > 4)
 					{
-						num = 4;
+						previewCount = 4;
 					}
-					for (int k = 0; k < num; k++)
+					for (int k = 0; k < previewCount; k++)
 					{
-						Transform transform2 = slotsArray_[k];
-						SetSpellColor(transform2, Config.GetThis().SpriteColorForString(spellsArray[k]));
-						transform2.gameObject.SetActive(true);
+						Transform slot = slotsArray_[k];
+						SetSpellColor(slot, Config.GetThis().SpriteColorForString(spellsArray[k]));
+						slot.gameObject.SetActive(true);
 						nextSpellArray_.Add(Config.GetThis().SpriteColorForString(spellsArray[k]));
 					}
 				}
@@ -569,20 +569,20 @@ public class GameUI : MonoBehaviour
 	public void NextSpellsUpdateWithSpellsArray(List<string> spellsArray, int spellsShot)
 	{
 		// Slots show the spells still to come after the one in play: with 7 spells and 2 shot,
-		// indices 3..6 remain, so num is 7-2-1 = 4. At most 4 slots are filled; a zero or negative
-		// count leaves every slot hidden.
-		int num = spellsArray.Count - spellsShot - 1;
-		num = ((num <= 4) ? num : 4);
+		// indices 3..6 remain, so previewCount is 7-2-1 = 4. At most 4 slots are filled; a zero or
+		// negative count leaves every slot hidden.
+		int previewCount = spellsArray.Count - spellsShot - 1;
+		previewCount = ((previewCount <= 4) ? previewCount : 4);
 		foreach (Transform slots_ in slotsArray_)
 		{
 			slots_.gameObject.SetActive(false);
 		}
-		for (int i = 0; i < num; i++)
+		for (int i = 0; i < previewCount; i++)
 		{
-			Transform transform = slotsArray_[i];
+			Transform slot = slotsArray_[i];
 			// Index skips the shot spells and the current one, so slot 0 holds spell spellsShot+1.
-			transform.GetComponent<SpriteRenderer>().sprite = next_colors[(int)Config.GetThis().SpriteColorForString(spellsArray[i + spellsShot + 1])];
-			transform.gameObject.SetActive(true);
+			slot.GetComponent<SpriteRenderer>().sprite = next_colors[(int)Config.GetThis().SpriteColorForString(spellsArray[i + spellsShot + 1])];
+			slot.gameObject.SetActive(true);
 		}
 	}
 

@@ -95,12 +95,12 @@ public class Pigeon : MonoBehaviour
 		fromCache.localScale = new Vector3(scale, scale, 1f);
 		// Smaller pigeons are drawn darker. For example, scale 0.5 gives 20, so the colour is
 		// 235/255. Scales above 1 are clamped to full brightness.
-		float num = (1f - scale) * 40f;
-		if (num < 0f)
+		float darkening = (1f - scale) * 40f;
+		if (darkening < 0f)
 		{
-			num = 0f;
+			darkening = 0f;
 		}
-		fromCache.GetComponent<SpriteRenderer>().color = new Color((255f - num) / 255f, (255f - num) / 255f, (255f - num) / 255f);
+		fromCache.GetComponent<SpriteRenderer>().color = new Color((255f - darkening) / 255f, (255f - darkening) / 255f, (255f - darkening) / 255f);
 		float randomFactor = UnityEngine.Random.Range(0f, 1f);
 		base.StartCoroutine(this.DoPigeonAnimation(fromCache, position, randomFactor, scale));
 	}
