@@ -287,11 +287,11 @@ public class GameUI : MonoBehaviour
 			Transform overlay = destiny.Find("colorblind");
 			if (overlay == null)
 			{
-				GameObject gameObject = new GameObject();
-				gameObject.name = "colorblind";
-				gameObject.transform.parent = destiny;
-				gameObject.transform.localPosition = new Vector3(0f, 0f, -1f);
-				colorblind = gameObject.AddComponent<SpriteRenderer>();
+				GameObject colorblindObject = new GameObject();
+				colorblindObject.name = "colorblind";
+				colorblindObject.transform.parent = destiny;
+				colorblindObject.transform.localPosition = new Vector3(0f, 0f, -1f);
+				colorblind = colorblindObject.AddComponent<SpriteRenderer>();
 			}
 			else
 			{

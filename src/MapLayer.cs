@@ -306,7 +306,7 @@ public class MapLayer : MonoBehaviour
 
         // Any leftover input_cooldown child is removed before new ones are made, so stick input is
         // not handled twice on reload.
-        foreach(Transform wService in transform)
+        foreach(Transform child in transform)
         {
             if(transform.Find("input_cooldown") != null)
             {

@@ -538,15 +538,15 @@ public class Warlock : MonoBehaviour
     public void AddLevelUpParticles() {
         this.addLevelUpIndicator();
         if (this.level >= 2) {
-            Transform transform = base.transform.Find("warlock_level_up");
-            if (transform == null)
+            Transform existingLevelUp = base.transform.Find("warlock_level_up");
+            if (existingLevelUp == null)
             {
                 this.levelUpParticles_ = CacheManager.GetThis().GetFromCache("warlock_level_up", "particles");
                 this.levelUpParticles_.transform.parent = base.transform;
                 this.levelUpParticles_.transform.localPosition = Vector3.forward;
             }
             else {
-                this.levelUpParticles_ = transform.gameObject;
+                this.levelUpParticles_ = existingLevelUp.gameObject;
             }
         }
     }
@@ -640,8 +640,8 @@ public class Warlock : MonoBehaviour
     /// </summary>
     public void CreateMagicCircle()
     {
-        Transform transform = base.transform.Find("warlock_circle");
-        if (transform == null)
+        Transform existingCircle = base.transform.Find("warlock_circle");
+        if (existingCircle == null)
         {
             this.magicCircle = WarlockMagicCircle.WarlockMagicCircleWithType(this.type);
             this.magicCircle.transform.parent = base.transform;
@@ -728,12 +728,12 @@ public class Warlock : MonoBehaviour
         this.CreateMagicCircle();
         this.magicCircle.ActivateCircle();
         // The outer ring is only a flash: a fresh instance is destroyed after 0.5 s.
-        GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.external_circle);
-        gameObject.transform.parent = base.transform;
-        gameObject.transform.localPosition = new Vector3(0f, 0f, 2f);
-        DelayDestroy.Run(gameObject, 0.5f);
-        Transform transform = base.transform.Find("warlock_selected");
-        if (transform == null)
+        GameObject externalCircle = UnityEngine.Object.Instantiate<GameObject>(this.external_circle);
+        externalCircle.transform.parent = base.transform;
+        externalCircle.transform.localPosition = new Vector3(0f, 0f, 2f);
+        DelayDestroy.Run(externalCircle, 0.5f);
+        Transform existingSelected = base.transform.Find("warlock_selected");
+        if (existingSelected == null)
         {
             this.activeParticles = CacheManager.GetThis().GetFromCache("warlock_selected", "particles");
             this.activeParticles.transform.parent = base.transform;

@@ -64,9 +64,9 @@ public class WarlockOgmios : Warlock
 	private List<Enemy> RandomList(List<Enemy> list){
 		List<Enemy> newlist = new List<Enemy>();
 		while(list.Count != 0){
-			var position = UnityEngine.Random.Range(0, list.Count);
-			newlist.Add(list[position]);
-			list.RemoveAt(position);
+			var index = UnityEngine.Random.Range(0, list.Count);
+			newlist.Add(list[index]);
+			list.RemoveAt(index);
 		}
 		return newlist;
 	}
