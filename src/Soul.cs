@@ -46,17 +46,14 @@ public class Soul : MonoBehaviour
 		else
 		{
 			GetComponent<SpriteRenderer>().sprite = soul[1];
-			
-			Vector2 hueAndSaturation = Config.GetThis().colorizeForColor(spriteColor, City.Type.Normal);
-			
-			// (1, 1) means no change, so the material is left untouched. Reading .material gives
-			// this renderer its own copy.
-			if (hueAndSaturation != new Vector2(1, 1))
-			{				
-				GetComponent<Renderer>().material.SetFloat("_HueAdjust", hueAndSaturation.x);
-				GetComponent<Renderer>().material.SetFloat("_SaturationAdjust", hueAndSaturation.y);
-			}
 		}
+
+		Vector2 hueAndSaturation = Config.GetThis().colorizeForColor(spriteColor, City.Type.Normal);
+
+		// Always written, as souls come back from the cache: (1, 1) undoes an earlier tint.
+		// Reading .material gives this renderer its own copy.
+		GetComponent<Renderer>().material.SetFloat("_HueAdjust", hueAndSaturation.x);
+		GetComponent<Renderer>().material.SetFloat("_SaturationAdjust", hueAndSaturation.y);
 
 		// Non-animated souls keep this alpha of 0.78. Animated ones are hidden until their delay
 		// ends.

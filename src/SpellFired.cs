@@ -36,12 +36,9 @@ public class SpellFired : MonoBehaviour {
         GetComponent<Animator>().Play("spell");
 
         Vector2 colorize = Config.GetThis().colorizeForColor(spriteColor);
-        // A colorize of (1, 1) leaves the material unchanged.
-        if (colorize != new Vector2(1.0f, 1.0f))
-        {
-            GetComponent<Renderer>().material.SetFloat("_HueAdjust", colorize.x);
-            GetComponent<Renderer>().material.SetFloat("_SaturationAdjust", colorize.y);
-        }
+        // Always written, as the object is fired again: a colorize of (1, 1) undoes an earlier tint.
+        GetComponent<Renderer>().material.SetFloat("_HueAdjust", colorize.x);
+        GetComponent<Renderer>().material.SetFloat("_SaturationAdjust", colorize.y);
 
         transform.position = new Vector3(position.x, position.y, transform.position.z);
         lastPosition = transform.position;

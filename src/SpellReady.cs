@@ -44,11 +44,8 @@ public class SpellReady : MonoBehaviour
     public void SetSpriteColor(Config.SpriteColor spriteColor)
     {
         Vector2 colorize = Config.GetThis().colorizeForColor(spriteColor);
-        if (colorize != new Vector2(1.0f, 1.0f))
-        {
-            spell.gameObject.GetComponent<Renderer>().material.SetFloat("_HueAdjust", colorize.x);
-            spell.gameObject.GetComponent<Renderer>().material.SetFloat("_SaturationAdjust", colorize.y);
-        }
+        spell.gameObject.GetComponent<Renderer>().material.SetFloat("_HueAdjust", colorize.x);
+        spell.gameObject.GetComponent<Renderer>().material.SetFloat("_SaturationAdjust", colorize.y);
 
         pulseAura.gameObject.SetActive(true);
         pulseAura.GetComponent<Animator>().enabled = true;

@@ -99,11 +99,12 @@ public class GameLayerTests : EngineTest
 		Transform shooter = Child(layer.transform, "shooter", typeof(Animator));
 		Child(shooter, "trigger", typeof(TriggerAura));
 		Transform spellReady = Child(layer.transform, "spell_ready_obj");
-		Child(spellReady, "Spell", typeof(Animator));
+		Child(spellReady, "Spell", typeof(Animator), typeof(SpriteRenderer));
 		Child(spellReady, "Pulse Aura", typeof(Animator), typeof(SpriteRenderer));
 		Child(spellReady, "spell_ready", typeof(ParticleSystem));
 		spellReady.gameObject.AddComponent<SpellReady>();
-		Child(layer.transform, "spell", typeof(SpellFired));
+		Child(layer.transform, "spell", typeof(SpellFired), typeof(Animator), typeof(SpriteRenderer));
+		Prefab("particles/spell_fired", typeof(ParticleSystem));
 		Prefab("objects/aiming_arrow", typeof(AimingArrow), typeof(SpriteRenderer));
 		layer.InitShooter();
 		Make<WitchGame>();
@@ -159,6 +160,27 @@ public class GameLayerTests : EngineTest
 		Assert.Equal(0, PlayerData.GetThis().chewingGum);
 		Assert.Equal(GameLayer.GameStatus.Over, PlayerData.GetThis().endGameStatus);
 		Assert.NotNull(GameObject.Find("map_scene"));
+	}
+
+	// The spell, readied and fired, and the soul are reused: after a blue one, a red spell and a
+	// white soul lose the blue tint.
+	[Fact]
+	public void AReusedSpellOrSoulLosesTheTintOfItsLastColour()
+	{
+		GameLayer layer = ArmedBattle("map01_stage01");
+		Soul soul = Make<Soul>();
+		soul.gameObject.AddComponent<SpriteRenderer>();
+		soul.soul = new Sprite[3];
+		foreach (Config.SpriteColor color in new[] { Config.SpriteColor.kBlue, Config.SpriteColor.kRed })
+		{
+			layer.MakeNextSpellReadyWithColor(color, false);
+			layer.ShootSpell();
+			soul.soulWithColor(color == Config.SpriteColor.kRed ? Config.SpriteColor.kWhite : color, 0, Soul.SoulAnimation.SoulAnimationNone);
+		}
+
+		Assert.Equal(1f, layer.transform.Find("spell_ready_obj/Spell").GetComponent<Renderer>().material.GetFloat("_HueAdjust"));
+		Assert.Equal(1f, layer.transform.Find("spell").GetComponent<Renderer>().material.GetFloat("_HueAdjust"));
+		Assert.Equal(1f, soul.GetComponent<Renderer>().material.GetFloat("_HueAdjust"));
 	}
 
 	// A drag off the shooter cancels the aim: the aura goes out, the trigger goes back and the
