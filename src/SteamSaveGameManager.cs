@@ -39,7 +39,8 @@ public class SteamSaveGameManager : SaveGameManager {
                 
             }else{
 				savingTimer -= Time.deltaTime;
-				if(savingTimer <= 0){
+				// A cloud read still on its way keeps the save unloaded, so no save writes over it.
+				if(savingTimer <= 0 && !onFileReadAsyncCompleted.IsActive()){
 					fullyLoaded = true;
 				}
 			}

@@ -129,6 +129,9 @@ namespace Steamworks
 			return c;
 		}
 
+		// True while a call it waits for has not come back.
+		public bool IsActive() { return handle != 0; }
+
 		// Waits for hAPICall; a call it waited for before is dropped.
 		public void Set(SteamAPICall_t hAPICall, APIDispatchDelegate func = null)
 		{

@@ -52,8 +52,9 @@ public class PlayerDataTests : EngineTest
 		Assert.Equal(City.Status.Locked, PlayerData.GetThis().StatusForCity("city02", "map01"));
 	}
 
-	[Fact]
-	public void ProgressSurvivesAFreshStartThroughTheSteamCloud()
+	// Progress saved to the Steam cloud, then a fresh start with no PlayerPrefs that asks for the
+	// cloud file.
+	static PlayerData FreshStartReadingTheCloud()
 	{
 		SteamManager.Initialized = true;
 		PlayerData.GetThis().LoadSharedPlayerData();
@@ -64,7 +65,36 @@ public class PlayerDataTests : EngineTest
 		PlayerPrefs.DeleteAll();
 		PlayerData data = PlayerData.GetThis();
 		data.LoadSharedPlayerData();
+		return data;
+	}
+
+	[Fact]
+	public void ProgressSurvivesAFreshStartThroughTheSteamCloud()
+	{
+		PlayerData data = FreshStartReadingTheCloud();
 		Assert.Equal(0, data.gold);
+		SteamAPI.RunCallbacks();
+		AssertProgress(data);
+	}
+
+	// A cloud read slower than the save manager's ten seconds keeps the save unloaded, so a save
+	// then does not write the new start's progress over the cloud's.
+	[Fact]
+	public void ASlowCloudReadIsNotWrittenOver()
+	{
+		FreshStartReadingTheCloud();
+		SaveGameManager save = GameObject.Find("SaveGameManager").GetComponent<SaveGameManager>();
+		for (int i = 0; i < 700; i++)
+		{
+			EngineLoop.RunFrame();
+			save.Create();
+		}
+		PlayerData.GetThis().SaveSharedPlayerData(true);
+		SteamAPI.RunCallbacks();
+
+		EngineLoop.Reset();
+		PlayerData data = PlayerData.GetThis();
+		data.LoadSharedPlayerData();
 		SteamAPI.RunCallbacks();
 		AssertProgress(data);
 	}
