@@ -123,14 +123,15 @@ public class CrystalballDialog : MonoBehaviour {
 
 	/// <summary>
 	/// While the horizontal axis is held, the cooldown is counted down; releasing resets it so the
-	/// next push acts at once. The cooldown is never raised after a change, so a held axis changes
-	/// maps every frame.
+	/// next push acts at once. Each change raises it to 0.2 seconds, so a held axis steps through
+	/// the maps at that pace.
 	/// </summary>
 	void DoChangeSelectedMap(float axis) {
 		if (axis != 0) {
 			if(ChangeSelectedMap_coldown <= 0) {
 				// A negative axis moves to the next map and a positive one to the previous.
 				ChangeSelectedMap(axis < 0 ? 1 : -1);
+				ChangeSelectedMap_coldown = 0.2f;
 			}
 			else {
 				ChangeSelectedMap_coldown -= Time.deltaTime;

@@ -25,6 +25,8 @@ public class PopupItemRequisitePairs : PopupItem {
 	}
 
     private void Close() {
+		// As with the other requisite popup, MapScene leaves its popup state on a plain close.
+		transform.parent.GetComponent<MapScene>().ItemPopupDidClose();
 		CloseWithSound(true);
 	}
 

@@ -116,12 +116,10 @@ public class TowerDressroomLayer : TowerBaseLayer {
 				pet = Pet.PetWithType ((Pet.Type) i);
 
 				if (pet != null) {
-					// Local position is set before reparenting, so the value is read against the
-					// previous parent; the later reparent keeps the world position, not this local
-					// one.
+					// Reparented first, so the slot position is taken in this room's space.
 					pet.transform.name = pet.transform.name + "_dresroom";
-					pet.transform.localPosition = petPositions [i];
 					pet.transform.parent = transform;
+					pet.transform.localPosition = petPositions [i];
 					pet.transform.localScale = new Vector3 (-1f, 1, 1);
 					petArray.Add(pet);
 					pet.transform.SetZ (zTowerElements, true);
@@ -198,8 +196,8 @@ public class TowerDressroomLayer : TowerBaseLayer {
 
 		base.TouchMoved (cancel, pos, element);
 
-		// Only the first move of a drag reaches the unequip and drag steps below; the base call
-		// sets moved for the following frames.
+		// The base call sets moved while the drag is still within 10 units of where it began, so
+		// the unequip and drag steps below run only once it has left that spot.
 		if (moved) {
 			return;
 		}

@@ -88,9 +88,9 @@ public class TowerWarlockroomLayer : TowerBaseLayer
 				} else {
 					warlock = temp.GetComponent<Warlock>();
 				}
+				warlock.transform.parent = transform;
 				warlock.transform.localPosition = warlockPositions[i];
 				warlock.transform.localScale = new Vector3(-1, 1, 1);
-				warlock.transform.parent = transform;
 				warlockArray.Add(warlock);
 				warlock.AddLevelUpParticles();
 

@@ -1,4 +1,7 @@
+using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 public class ScreensTests : EngineTest
@@ -36,6 +39,98 @@ public class ScreensTests : EngineTest
 		EngineLoop.RunFrames(200);
 
 		Assert.NotNull(GameObject.Find("Layer").transform.Find("credits_layer"));
+	}
+
+	// A held stick steps through the crystal ball's maps at a pace, not a map a frame.
+	[Fact]
+	public void AHeldStickStepsThroughTheCrystalBallsMapsAtAPace()
+	{
+		Managers();
+		CrystalballDialog dialog = Make<CrystalballDialog>();
+		dialog.contentPanel = new GameObject("content").transform;
+		dialog.map_title = new GameObject("title", typeof(TextMesh), typeof(MeshRenderer)).transform;
+		ScoreCityTemplate row = Make<ScoreCityTemplate>();
+		row.score_city = new GameObject("score", typeof(RawImage));
+		row.medal = Make<Image>();
+		row.treasure = Make<Image>();
+		row.city_name = Make<Text>();
+		dialog.templateCityScore = row.gameObject;
+		BindingFlags hidden = BindingFlags.NonPublic | BindingFlags.Instance;
+		foreach (string field in new[] { "nextButton_", "prevButton_" })
+		{
+			MenuButton button = Make<MenuButton>();
+			Transform image = new GameObject("image", typeof(SpriteRenderer)).transform;
+			image.parent = new GameObject("button").transform;
+			image.parent.parent = button.transform;
+			typeof(CrystalballDialog).GetField(field, hidden).SetValue(dialog, button);
+		}
+		typeof(CrystalballDialog).GetField("unlockedMaps_", hidden).SetValue(dialog, new List<string> { "map01", "map02", "map03" });
+		MethodInfo changeMap = typeof(CrystalballDialog).GetMethod("DoChangeSelectedMap", hidden);
+
+		for (int frame = 0; frame < 3; frame++)
+		{
+			EngineLoop.RunFrame();
+			changeMap.Invoke(dialog, new object[] { -1f });
+		}
+
+		Assert.Equal("map02", typeof(CrystalballDialog).GetField("selectedMap_", hidden).GetValue(dialog));
+	}
+
+	// The name label and background that every tower room takes from the cache.
+	static void TowerRoomPrefabs()
+	{
+		Managers();
+		Resources.RegisterPrefab("objects/tower_name_sprite", () =>
+		{
+			Transform sprite = new GameObject("tower_name_sprite").transform;
+			new GameObject("towerNameLabel", typeof(TextMesh), typeof(MeshRenderer)).transform.parent = sprite;
+			return sprite.gameObject;
+		});
+		Resources.RegisterPrefab("tower/tower_background", () =>
+		{
+			Transform background = new GameObject("tower_background", typeof(SpriteRenderer)).transform;
+			Transform effects = new GameObject("effects").transform;
+			effects.parent = background;
+			new GameObject("cauldron_fire", typeof(Animator)).transform.parent = effects;
+			background.gameObject.AddComponent<TowerBackground>().backgrounds = new Sprite[3];
+			return background.gameObject;
+		});
+	}
+
+	// An unlocked pet, or an owned warlock, stands in its slot of its room, wherever the room stands.
+	[Fact]
+	public void TheTowerRoomsPutTheirElementsInTheirSlots()
+	{
+		TowerRoomPrefabs();
+		Resources.RegisterPrefab("tower/tower_dress_room_layer", () => new GameObject("tower_dress_room_layer", typeof(TowerDressroomLayer)));
+		Resources.RegisterPrefab("pets/pet_unisheep", () => new GameObject("pet_unisheep", typeof(PetUnisheep)));
+		Resources.RegisterPrefab("tower/tower_warlock_room_layer", () =>
+		{
+			Transform room = new GameObject("tower_warlock_room_layer", typeof(TowerWarlockroomLayer)).transform;
+			new GameObject("SlotA").transform.parent = room;
+			new GameObject("SlotB").transform.parent = room;
+			return room.gameObject;
+		});
+		Resources.RegisterPrefab("warlocks/Elipha", () =>
+		{
+			WarlockElipha elipha = new GameObject("Elipha", typeof(Animator)).AddComponent<WarlockElipha>();
+			elipha.warlock = new GameObject("warlock").transform;
+			elipha.warlock.parent = elipha.transform;
+			new GameObject("elipha_shadow").transform.parent = elipha.transform;
+			return elipha.gameObject;
+		});
+		PlayerData.GetThis().unlockPet(Pet.Type.Unisheep);
+		PlayerData.GetThis().UnlockWarlock(Warlock.Type.Elipha);
+		TowerDressroomLayer.GetThis().transform.position = new Vector3(1920f, 540f, 0f);
+		TowerWarlockroomLayer.GetThis().transform.position = new Vector3(-1920f, 540f, 0f);
+
+		TowerDressroomLayer dressRoom = TowerDressroomLayer.Init(Make<TowerLayer>().transform);
+		TowerWarlockroomLayer warlockRoom = TowerWarlockroomLayer.Init(Make<TowerLayer>().transform);
+
+		Vector3 pet = dressRoom.transform.Find("pet_unisheep_dresroom").localPosition;
+		Assert.Equal((Vector2)dressRoom.petPositions[(int)Pet.Type.Unisheep], (Vector2)pet);
+		Vector3 warlock = warlockRoom.transform.Find("Elipha").localPosition;
+		Assert.Equal((Vector2)warlockRoom.warlockPositions[(int)Warlock.Type.Elipha], (Vector2)warlock);
 	}
 
 	// The map's buildings are stones with no particles; they still get their collider.
