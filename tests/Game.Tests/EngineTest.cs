@@ -48,6 +48,13 @@ public abstract class EngineTest : IDisposable
 		});
 	}
 
+	protected static Transform Child(Transform parent, string name, params Type[] components)
+	{
+		Transform child = new GameObject(name, components).transform;
+		child.parent = parent;
+		return child;
+	}
+
 	protected static T Make<T>(string name = null) where T : Component
 	{
 		return new GameObject(name ?? typeof(T).Name).AddComponent<T>();

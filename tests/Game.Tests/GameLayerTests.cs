@@ -32,13 +32,6 @@ public class GameLayerTests : EngineTest
 		Resources.RegisterPrefab(path, () => new GameObject(path, components));
 	}
 
-	static Transform Child(Transform parent, string name, params System.Type[] components)
-	{
-		Transform child = new GameObject(name, components).transform;
-		child.parent = parent;
-		return child;
-	}
-
 	// The battle with the managers, and the candy menu whose items its end saves. A prefab
 	// stand-in has only the children and components that the path touches.
 	static GameLayer BattleToEnd(string stage)

@@ -59,9 +59,7 @@ public class ScreensTests : EngineTest
 		foreach (string field in new[] { "nextButton_", "prevButton_" })
 		{
 			MenuButton button = Make<MenuButton>();
-			Transform image = new GameObject("image", typeof(SpriteRenderer)).transform;
-			image.parent = new GameObject("button").transform;
-			image.parent.parent = button.transform;
+			Child(Child(button.transform, "button"), "image", typeof(SpriteRenderer));
 			typeof(CrystalballDialog).GetField(field, hidden).SetValue(dialog, button);
 		}
 		typeof(CrystalballDialog).GetField("unlockedMaps_", hidden).SetValue(dialog, new List<string> { "map01", "map02", "map03" });
@@ -76,47 +74,38 @@ public class ScreensTests : EngineTest
 		Assert.Equal("map02", typeof(CrystalballDialog).GetField("selectedMap_", hidden).GetValue(dialog));
 	}
 
-	// The name label and background that every tower room takes from the cache.
-	static void TowerRoomPrefabs()
+	// An unlocked pet, or an owned warlock, stands in its slot of its room, wherever the room stands.
+	[Fact]
+	public void TheTowerRoomsPutTheirElementsInTheirSlots()
 	{
 		Managers();
 		Resources.RegisterPrefab("objects/tower_name_sprite", () =>
 		{
 			Transform sprite = new GameObject("tower_name_sprite").transform;
-			new GameObject("towerNameLabel", typeof(TextMesh), typeof(MeshRenderer)).transform.parent = sprite;
+			Child(sprite, "towerNameLabel", typeof(TextMesh), typeof(MeshRenderer));
 			return sprite.gameObject;
 		});
 		Resources.RegisterPrefab("tower/tower_background", () =>
 		{
 			Transform background = new GameObject("tower_background", typeof(SpriteRenderer)).transform;
-			Transform effects = new GameObject("effects").transform;
-			effects.parent = background;
-			new GameObject("cauldron_fire", typeof(Animator)).transform.parent = effects;
+			Child(Child(background, "effects"), "cauldron_fire", typeof(Animator));
 			background.gameObject.AddComponent<TowerBackground>().backgrounds = new Sprite[3];
 			return background.gameObject;
 		});
-	}
-
-	// An unlocked pet, or an owned warlock, stands in its slot of its room, wherever the room stands.
-	[Fact]
-	public void TheTowerRoomsPutTheirElementsInTheirSlots()
-	{
-		TowerRoomPrefabs();
 		Resources.RegisterPrefab("tower/tower_dress_room_layer", () => new GameObject("tower_dress_room_layer", typeof(TowerDressroomLayer)));
 		Resources.RegisterPrefab("pets/pet_unisheep", () => new GameObject("pet_unisheep", typeof(PetUnisheep)));
 		Resources.RegisterPrefab("tower/tower_warlock_room_layer", () =>
 		{
 			Transform room = new GameObject("tower_warlock_room_layer", typeof(TowerWarlockroomLayer)).transform;
-			new GameObject("SlotA").transform.parent = room;
-			new GameObject("SlotB").transform.parent = room;
+			Child(room, "SlotA");
+			Child(room, "SlotB");
 			return room.gameObject;
 		});
 		Resources.RegisterPrefab("warlocks/Elipha", () =>
 		{
 			WarlockElipha elipha = new GameObject("Elipha", typeof(Animator)).AddComponent<WarlockElipha>();
-			elipha.warlock = new GameObject("warlock").transform;
-			elipha.warlock.parent = elipha.transform;
-			new GameObject("elipha_shadow").transform.parent = elipha.transform;
+			elipha.warlock = Child(elipha.transform, "warlock");
+			Child(elipha.transform, "elipha_shadow");
 			return elipha.gameObject;
 		});
 		PlayerData.GetThis().unlockPet(Pet.Type.Unisheep);
